@@ -1,0 +1,23 @@
+using UnityEngine;
+
+namespace Jallator.LoginSystem
+{
+    public class ReportButton : MonoBehaviour
+    {
+        public BlockPanelData theData;
+        public UIReport reportWindow;
+
+        public ReportButton()
+        {
+        }
+
+        public void SetRelationship()
+        {
+            // Both theData and reportWindow must be assigned first, or this throws a
+            // NullReferenceException.
+            this.reportWindow.theRelationship = this.theData.theRelationship;
+            this.reportWindow.theData = this.theData;
+            Debug.Log((object) "Hello");
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+using Jallator.UIWidgets;
+using Newtonsoft.Json;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using UnityEngine.Events;
+
+namespace Jallator.LoginSystem
+{
+    public class UIBlockAnyGuests : UIWidget
+    {
+        public LambdaBlockAnyone myLambdaBlockGuests;
+        public GameObject subPanel;
+
+        private void Show()
+        {
+            base.Show();
+            StartCoroutine(myLambdaBlockGuests.getRoomActivity());
+           
+
+        }
+
+        void Update()
+        {
+        }
+
+       
+
+    }
+}
