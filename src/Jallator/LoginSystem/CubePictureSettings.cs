@@ -58,12 +58,12 @@ namespace Jallator.LoginSystem{
         /// is missing, then loads it and shows the caption.
         /// </summary>
         public IEnumerator WaitForSourceFile() {
-            string roomFolder = Path.Combine(Jallator.LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(Jallator.LoginSystem.Settings.roomID).ToString());
-            string typeFolder = Path.Combine(roomFolder, Jallator.LoginSystem.Settings.photosLocal);
-            string directoryToWrite = Path.Combine(Jallator.LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(Jallator.LoginSystem.Settings.roomID).ToString() + "/");
-            directoryToWrite = Path.Combine(directoryToWrite, Jallator.LoginSystem.Settings.photosLocal);
-            string directoryToRead = Path.Combine(Jallator.LoginSystem.Settings.uploadLocation, PlayerPrefs.GetInt(Jallator.LoginSystem.Settings.roomID).ToString() + "/");
-            directoryToRead = Path.Combine(directoryToRead, Jallator.LoginSystem.Settings.photosLocal);
+            string roomFolder = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString());
+            string typeFolder = Path.Combine(roomFolder, LoginSystem.Settings.photosLocal);
+            string directoryToWrite = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString() + "/");
+            directoryToWrite = Path.Combine(directoryToWrite, LoginSystem.Settings.photosLocal);
+            string directoryToRead = Path.Combine(LoginSystem.Settings.uploadLocation, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString() + "/");
+            directoryToRead = Path.Combine(directoryToRead, LoginSystem.Settings.photosLocal);
             int i = 0;
             // PlayerPrefs "Photos" is shared by every panel. Only a panel that finds "Not Started"
             // fetches the archive, and any other value skips this block. Other panels wait below

@@ -8,6 +8,7 @@ namespace Jallator.LoginSystem
 
     public class Invite : MonoBehaviour
     {
+        static LoginSettings Settings { get { return LoginSystem.Settings; } }
         
         public void InviteCall(int hostID, string hostName, int roomID, string email,string nickName)
         {

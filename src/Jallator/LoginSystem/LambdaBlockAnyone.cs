@@ -12,6 +12,7 @@ namespace Jallator.LoginSystem
 {
 	public class LambdaBlockAnyone : MonoBehaviour
 	{
+		static LoginSettings Settings { get { return LoginSystem.Settings; } }
         public Scrollbar theScrollBar;
        
       

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using ExtensionMethods;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 

@@ -12,6 +12,7 @@ namespace Jallator.LoginSystem
 {
 	public class LambdaBlockGuestsWhoVisited : MonoBehaviour
 	{
+		static LoginSettings Settings { get { return LoginSystem.Settings; } }
         public Scrollbar theScrollBar;
        
       

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BadWordFilter;
 using Jallator.LoginSystem;
 using System;
 using UnityEngine.SceneManagement;

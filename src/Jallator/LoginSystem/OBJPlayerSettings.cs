@@ -10,6 +10,7 @@ namespace Jallator.LoginSystem
 {
     public class OBJPlayerSettings : Photon.MonoBehaviour
     {
+        static LoginSettings Settings { get { return LoginSystem.Settings; } }
 
         //Photon Parameters  
         public string mySourceFile = "empty";

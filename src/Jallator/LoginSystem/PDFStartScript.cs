@@ -17,6 +17,7 @@ namespace Jallator.LoginSystem
     /// </summary>
     public class PDFStartScript : Photon.MonoBehaviour
     {
+        static LoginSettings Settings { get { return LoginSystem.Settings; } }
         public string mySourceFile = "empty";
         public int fileID;
         public int m_Page;

@@ -2,14 +2,13 @@ namespace Jallator.LoginSystem
 {
     #region Namespaces
 
-    using Google.ProtocolBuffers;
     using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.IO;
     using UnityEngine;
     using UnityEngine.UI;
-    using Settings = Jallator.LoginSystem.LoginSystem.Settings;
+    using ImageAndVideoPicker;
 
     #endregion
 
@@ -17,6 +16,7 @@ namespace Jallator.LoginSystem
 
     public class RoomUpdates : MonoBehaviour
     {
+        static LoginSettings Settings { get { return LoginSystem.Settings; } }
         public InputField roomNameInput;
         public Text roomNameLabel;
         public Button deleteButton;

@@ -17,13 +17,13 @@ namespace Jallator.LoginSystem
             // is present.
             if(PhotonNetwork.playerList.Length > 1) {
                 findPlayersPanel.SetActive(true);
-                instructions.text = PlayerPrefs.GetString(Jallator.LoginSystem.Settings.roomName);
+                instructions.text = PlayerPrefs.GetString(LoginSystem.Settings.roomName);
             } else
             {
                 // The canvas is made visible first so the message box can be seen.
                 canvasToTurnOn.alpha = 1.0f;
                 messageWindow.gameObject.SetActive(true);
-                messageWindow.Show(Jallator.LoginSystem.Settings.noPlayersInRoom, null, new string[] { "OK" });
+                messageWindow.Show(LoginSystem.Settings.noPlayersInRoom, null, new string[] { "OK" });
             }
         }
 	}

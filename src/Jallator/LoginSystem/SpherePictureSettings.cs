@@ -47,10 +47,10 @@ namespace Jallator.LoginSystem
         /// </summary>
         public IEnumerator WaitForSourceFile() {
 
-            string directoryToWrite = Path.Combine(Jallator.LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(Jallator.LoginSystem.Settings.roomID).ToString()+"/");
-            directoryToWrite = Path.Combine(directoryToWrite, Jallator.LoginSystem.Settings.photos360MonoLocal);
-            string directoryToRead = Path.Combine(Jallator.LoginSystem.Settings.uploadLocation, PlayerPrefs.GetInt(Jallator.LoginSystem.Settings.roomID).ToString() + "/");
-            directoryToRead = Path.Combine(directoryToRead, Jallator.LoginSystem.Settings.photos360MonoLocal);
+            string directoryToWrite = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString()+"/");
+            directoryToWrite = Path.Combine(directoryToWrite, LoginSystem.Settings.photos360MonoLocal);
+            string directoryToRead = Path.Combine(LoginSystem.Settings.uploadLocation, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString() + "/");
+            directoryToRead = Path.Combine(directoryToRead, LoginSystem.Settings.photos360MonoLocal);
             
 
             // The "Photos360" PlayerPrefs value is shared by every sphere on this device. Only the
@@ -121,9 +121,9 @@ namespace Jallator.LoginSystem
                  yield return null;
             }
 
-            string roomFolder = Path.Combine(Jallator.LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(Jallator.LoginSystem.Settings.roomID).ToString());
+            string roomFolder = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString());
             
-            string typeFolder = Path.Combine(roomFolder, Jallator.LoginSystem.Settings.photos360MonoLocal);
+            string typeFolder = Path.Combine(roomFolder, LoginSystem.Settings.photos360MonoLocal);
 			string fileName = Path.Combine (typeFolder, mySourceFile);
 			string downloadTarget = Path.Combine(directoryToWrite, mySourceFile);
 			// The name comes from another client, so both resolved paths must stay inside their

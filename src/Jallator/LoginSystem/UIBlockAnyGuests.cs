@@ -12,7 +12,7 @@ namespace Jallator.LoginSystem
         public LambdaBlockAnyone myLambdaBlockGuests;
         public GameObject subPanel;
 
-        private void Show()
+        public override void Show()
         {
             base.Show();
             StartCoroutine(myLambdaBlockGuests.getRoomActivity());

@@ -463,7 +463,7 @@ namespace Jallator.LoginSystem
         /// reloads the room's data. The PlayerPrefs key tells the group editor which screen to
         /// return to.
         /// </summary>
-        public void Show () {
+        public override void Show () {
 			deleteLastList ();
             base.Show();
             PlayerPrefs.SetString (LoginSystem.Settings.returnWindowEditGroup, "roomspecific");

@@ -37,7 +37,7 @@ namespace Jallator.LoginSystem
         }
 
         /// Retries the connection, showing the widget once the attempts run out
-        public void Show()
+        public override void Show()
         {
             PlayerPrefs.SetString ("disconnect", "true");
             attempts++;

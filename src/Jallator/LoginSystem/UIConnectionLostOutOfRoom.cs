@@ -12,6 +12,7 @@ namespace Jallator.LoginSystem
 	/// </summary>
 	public class UIConnectionLostOutOfRoom : UIWidget
 	{
+		static LoginSettings Settings { get { return LoginSystem.Settings; } }
 		[Header("Join or Host Reference")]
 		[SerializeField]
 		private Button reconnectButton;
@@ -42,7 +43,7 @@ namespace Jallator.LoginSystem
 		/// </summary>
 		/// 
 
-		public void Show()
+		public override void Show()
 		{
 			if (PhotonNetwork.connectedAndReady) {
 				CancelInvoke ();

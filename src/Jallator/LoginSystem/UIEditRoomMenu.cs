@@ -7,13 +7,14 @@ namespace Jallator.LoginSystem
 {
 	public class UIEditRoomMenu : UIWidget
 	{
+		static LoginSettings Settings { get { return LoginSystem.Settings; } }
 		[SerializeField]
 		private Text title;
 		/// <summary>
 		/// Called when widget is going to be displayed.
 		/// </summary>
 		/// 
-		public void Show()
+		public override void Show()
 		{
 			base.Show ();
 			// The title is set after base.Show, with the room name read from PlayerPrefs; an unset

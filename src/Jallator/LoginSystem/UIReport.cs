@@ -18,7 +18,7 @@ namespace Jallator.LoginSystem
 		/// Resets the dropdown to its first option and clears the description before showing, so no
 		/// earlier entry carries over.
 		/// </summary>
-		public void Show(){
+		public override void Show(){
 			offenseType.value = 0;
 			offensiveMember.text = "Member to report: "+theData.nameOfPlayerInRelationship.text;
 			description.text = null; 

@@ -2,9 +2,7 @@ using Jallator.UIWidgets;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Jallator.NetworkedWidgets;
 using System.Collections.Generic;
-using Network.Connect;
 
 namespace Jallator.LoginSystem
 {

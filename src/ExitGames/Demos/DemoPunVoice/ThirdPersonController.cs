@@ -92,7 +92,7 @@ namespace ExitGames.Demos.DemoPunVoice
 
         }
 
-        void Start()
+        protected override void Start()
         {
             base.Start();
             Debug.Log("Outside set location");

@@ -1,0 +1,63 @@
+// The app's first scene: the login system and, under "LoginHolder", the login and room-list windows.
+using Jallator.LoginSystem;
+using Jallator.UIWidgets;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public class FirstScene
+	{
+		public SceneBuilder Builder;
+		public LoginSystem Login;
+		public UIFirstScreen First;
+		public UIPassword Password;
+		public UIFinishInvite FinishInvite;
+		public UIRegistration Registration;
+		public UIChooseRoom ChooseRoom;
+		public MessageBox Box;
+		public UIPleaseWait Wait;
+
+		/// <summary>Makes the scene's objects; more adds other windows before they are wired and woken.</summary>
+		public static FirstScene Load(string serverAddress, System.Action<SceneBuilder> more = null)
+		{
+			var scene = new FirstScene();
+			var loginObject = new GameObject("LoginSystem");
+			loginObject.SetActive(false);
+			scene.Login = loginObject.AddComponent<LoginSystem>();
+			scene.Login.settings.serverAddress = serverAddress;
+			scene.Login.settings.serverDownloadAddress = serverAddress + "/files/";
+			loginObject.SetActive(true);
+
+			var b = scene.Builder = new SceneBuilder("LoginHolder");
+			scene.Wait = b.Add<UIPleaseWait>("HoldOn");
+			scene.Box = b.Add<MessageBox>(scene.Login.settings.messageBoxWindow);
+			scene.First = b.Add<UIFirstScreen>("FirstScreen");
+			scene.Password = b.Add<UIPassword>(scene.Login.settings.loginWindow);
+			scene.FinishInvite = b.Add<UIFinishInvite>("FinishInvite");
+			scene.Registration = b.Add<UIRegistration>("Registration");
+			scene.ChooseRoom = b.Add<UIChooseRoom>(scene.Login.settings.chooseRoomWindow);
+			LambdaButtons lambdas = b.Add<LambdaButtons>("Lambdas", scene.ChooseRoom.transform);
+			scene.ChooseRoom.myLambdas = lambdas;
+			lambdas.prefabButton = b.Prefab("Room Button", "Room Name Text", "Host Text", "Public Icon", "Private Icon", "Description Text", "Room Preview Image");
+			if (more != null) more(b);
+			b.Wire();
+			scene.Password.passwordIncorrect.text = "The password is incorrect.";
+			b.Activate(scene.First);
+			return scene;
+		}
+
+		public void TypeEmail(string email)
+		{
+			SceneBuilder.Child<InputField>(First, "username").text = email;
+			SceneBuilder.Child<Toggle>(First, "termsAccepted").isOn = true;
+			SceneBuilder.Child<Button>(First, "login").onClick.Invoke();
+		}
+
+		public void TypePassword(string password)
+		{
+			SceneBuilder.Child<InputField>(Password, "password").text = password;
+			SceneBuilder.Child<Button>(Password, "login").onClick.Invoke();
+		}
+	}
+}

@@ -1,0 +1,41 @@
+// The start: loads the first scene, types the e-mail and password given on the command line, and prints what the windows show.
+using System;
+using UnityEngine;
+
+namespace Host
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			if (args.Length < 2)
+			{
+				Console.WriteLine("usage: Host <e-mail> <password> [server address, default http://127.0.0.1:5080]");
+				return 2;
+			}
+			FirstScene scene = FirstScene.Load(args.Length > 2 ? args[2] : "http://127.0.0.1:5080");
+			Settle();
+			Print("Start");
+			scene.TypeEmail(args[0]);
+			Settle();
+			Print("E-mail entered");
+			if (SceneBuilder.Visible(scene.Password))
+			{
+				scene.TypePassword(args[1]);
+				Settle();
+				Print("Password entered");
+			}
+			return 0;
+		}
+
+		/// <summary>Runs frames until the server has answered and the windows have settled.</summary>
+		static void Settle() { EngineLoop.RunUntil(() => false, 300); }
+
+		static void Print(string step)
+		{
+			Console.WriteLine("== " + step);
+			foreach (string line in SceneBuilder.Screen()) Console.WriteLine(line);
+			foreach (string room in SceneBuilder.Rooms()) Console.WriteLine("Room: " + room);
+		}
+	}
+}

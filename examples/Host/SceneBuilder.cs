@@ -1,0 +1,135 @@
+// The host's part of loading a scene: makes the scene's objects and sets their fields as the scene file would.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Jallator.UIWidgets;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public class SceneBuilder
+	{
+		public readonly GameObject Root;
+		readonly List<Component> built = new List<Component>();
+
+		/// <summary>Starts a scene whose objects sit under an inactive root until Activate.</summary>
+		public SceneBuilder(string rootName)
+		{
+			Root = new GameObject(rootName);
+			Root.SetActive(false);
+		}
+
+		/// <summary>Adds an object with the component T (and a CanvasGroup for windows).</summary>
+		public T Add<T>(string name, Transform parent = null) where T : Component
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent ?? Root.transform, false);
+			if (typeof(UIWidget).IsAssignableFrom(typeof(T))) go.AddComponent<CanvasGroup>();
+			T component = go.AddComponent<T>();
+			built.Add(component);
+			return component;
+		}
+
+		public T Get<T>() where T : Component { return built.OfType<T>().FirstOrDefault(c => c.GetType() == typeof(T)); }
+
+		/// <summary>A prefab: an object outside the live scene whose children are named parts (Text, Image, Button by their names).</summary>
+		public GameObject Prefab(string name, params string[] parts)
+		{
+			var holder = Root.transform.Find("Prefabs") ?? new GameObject("Prefabs").transform;
+			holder.gameObject.SetActive(false);
+			holder.SetParent(Root.transform, false);
+			var prefab = new GameObject(name);
+			prefab.transform.SetParent(holder, false);
+			prefab.AddComponent<Button>();
+			prefab.AddComponent<Image>();
+			foreach (string part in parts) Part(prefab.transform, part);
+			return prefab;
+		}
+
+		public static GameObject Part(Transform parent, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent, false);
+			if (name.Contains("Text") || name.Contains("Name")) go.AddComponent<Text>();
+			else if (name.Contains("Button") || name.Contains("Toggle")) { go.AddComponent<Button>(); Part(go.transform, "Image").AddComponent<Image>(); }
+			else if (name.Contains("Input")) go.AddComponent<InputField>();
+			else go.AddComponent<Image>();
+			return go;
+		}
+
+		/// <summary>Fills every empty serialized reference: the scene's script of that exact type, else a new child named after the field.</summary>
+		public void Wire()
+		{
+			for (int i = 0; i < built.Count; i++)
+			{
+				Component c = built[i];
+				for (Type t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.GetValue(c) != null) continue;
+						object value = Make(f.FieldType, f.Name, c.transform);
+						if (value != null) f.SetValue(c, value);
+					}
+			}
+		}
+
+		object Make(Type type, string name, Transform parent)
+		{
+			if (type == typeof(string)) return "";
+			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+			if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType) return Activator.CreateInstance(type);
+			if (type == typeof(GameObject)) { var go = new GameObject(name); go.transform.SetParent(parent, false); return go; }
+			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform) || type == typeof(RectTransform) && parent == null) return null;
+			if (type == typeof(RectTransform)) { var go = new GameObject(name); go.transform.SetParent(parent, false); return go.AddComponent<RectTransform>(); }
+			Component existing = type.Assembly == typeof(GameObject).Assembly ? null : built.FirstOrDefault(b => b.GetType() == type);
+			if (existing != null) return existing;
+			MethodInfo add = typeof(SceneBuilder).GetMethod("Add").MakeGenericMethod(type);
+			return add.Invoke(this, new object[] { name, parent });
+		}
+
+		/// <summary>Wires the scene and wakes it (Awake and OnEnable now, Start on the first frame); windows other than shown start hidden.</summary>
+		public void Activate(params UIWidget[] shown)
+		{
+			Wire();
+			foreach (UIWidget w in built.OfType<UIWidget>()) if (System.Array.IndexOf(shown, w) < 0) w.GetComponent<CanvasGroup>().alpha = 0;
+			Root.SetActive(true);
+		}
+
+		/// <summary>What the windows show: each visible window's enabled texts and its list entries.</summary>
+		public static List<string> Screen()
+		{
+			var lines = new List<string>();
+			foreach (UIWidget w in UnityEngine.Object.FindObjectsOfType<UIWidget>())
+			{
+				if (!Visible(w)) continue;
+				var texts = w.gameObject.GetComponentsInChildren<Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text) && Owner(t) == w).Select(t => t.text);
+				lines.Add(w.name + ": " + string.Join(" | ", texts));
+			}
+			return lines;
+		}
+
+		static UIWidget Owner(Text t)
+		{
+			for (Transform p = t.transform; p != null; p = p.parent) { var w = p.GetComponent<UIWidget>(); if (w != null) return w; }
+			return null;
+		}
+
+		/// <summary>Shown: the window and every window around it have alpha above 0.</summary>
+		public static bool Visible(Component w)
+		{
+			for (Transform p = w.transform; p != null; p = p.parent) { var o = p.GetComponent<CanvasGroup>(); if (o != null && o.alpha == 0) return false; }
+			return w.gameObject.activeInHierarchy;
+		}
+
+		/// <summary>The names on the room list.</summary>
+		public static List<string> Rooms()
+		{
+			return GameObject.FindGameObjectsWithTag("Temporary Button").Select(b => b.transform.FindDeepChild("Room Name Text")).Where(t => t != null).Select(t => t.GetComponent<Text>().text).ToList();
+		}
+
+		public static T Child<T>(Component window, string field) where T : Component { return window.transform.Find(field).GetComponent<T>(); }
+	}
+}

@@ -1,0 +1,4 @@
+namespace ExitGames.Demos.DemoPunVoice
+{
+	public enum StateOfNoise { listening, talking }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Jallator.LoginSystem
+{
+	public class ButtonGroup : MonoBehaviour
+	{
+		public GroupClass myGroup;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Jallator.LoginSystem
+{
+	public class ButtonGroupContact : MonoBehaviour
+	{
+		public GroupContactClass myContact;
+	}
+}

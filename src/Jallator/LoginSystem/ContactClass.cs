@@ -1,0 +1,11 @@
+namespace Jallator.LoginSystem
+{
+	public class ContactClass
+	{
+		public int id;
+		public int ID;
+		public string nickname;
+		public string email;
+		public string Permission;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Jallator.LoginSystem
+{
+	public class GroupClass
+	{
+		public int GroupID;
+		public string GroupName;
+		public int OwnerID;
+	}
+}

@@ -1,0 +1,1 @@
+public enum Swipe { None, Up, Down, Left, Right }

@@ -1,0 +1,43 @@
+// Stands in for the Image and Video Picker plugin: the device picker reports the file the host names in NextImagePath.
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace ImageAndVideoPicker
+{
+	public enum ImageOrientation { UNKNOWN, NORMAL, ROTATE_90, ROTATE_180, ROTATE_270 }
+
+	public static class AndroidPicker
+	{
+		/// <summary>The file the user picks next; null or a missing file cancels.</summary>
+		public static string NextImagePath;
+
+		public static void BrowseImage(bool cropping, int aspectX, int aspectY)
+		{
+			string path = NextImagePath;
+			NextImagePath = null;
+			if (path == null || !File.Exists(path)) { PickerEventListener.Cancel(); return; }
+			PickerEventListener.Select(path, ImageOrientation.NORMAL);
+		}
+	}
+}
+
+public static class PickerEventListener
+{
+	public static event Action<string, ImageAndVideoPicker.ImageOrientation> onImageSelect;
+	public static event Action<string, Texture2D, ImageAndVideoPicker.ImageOrientation> onImageLoad;
+	public static event Action<string> onVideoSelect;
+	public static event Action<string> onError;
+	public static event Action onCancel;
+
+	internal static void Cancel() { if (onCancel != null) onCancel(); }
+
+	internal static void Select(string path, ImageAndVideoPicker.ImageOrientation orientation)
+	{
+		if (onImageSelect != null) onImageSelect(path, orientation);
+		if (onImageLoad == null) return;
+		var texture = new Texture2D(2, 2);
+		if (texture.LoadImage(File.ReadAllBytes(path))) onImageLoad(path, texture, orientation);
+		else if (onError != null) onError("Cannot load " + path);
+	}
+}
