@@ -84,7 +84,7 @@ namespace Host
 			if (type == typeof(GameObject)) { var go = new GameObject(name); go.transform.SetParent(parent, false); return go; }
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform) || type == typeof(RectTransform) && parent == null) return null;
 			if (type == typeof(RectTransform)) { var go = new GameObject(name); go.transform.SetParent(parent, false); return go.AddComponent<RectTransform>(); }
-			Component existing = type.Assembly == typeof(GameObject).Assembly ? null : built.FirstOrDefault(b => b.GetType() == type);
+			Component existing = type.Assembly == typeof(GameObject).Assembly ? null : built.FirstOrDefault(b => b.GetType() == type) ?? (Component)UnityEngine.Object.FindObjectOfType(type);
 			if (existing != null) return existing;
 			MethodInfo add = typeof(SceneBuilder).GetMethod("Add").MakeGenericMethod(type);
 			return add.Invoke(this, new object[] { name, parent });

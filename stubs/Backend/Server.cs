@@ -152,6 +152,7 @@ namespace Backend
 		{
 			Account a = AccountByName(f["name"]);
 			if (a == null || a.state != "unverified") return "false";
+			a.codesSent++;
 			Console.WriteLine("Verification link for " + a.user + ": verify.php?name=" + Uri.EscapeDataString(a.user));
 			return "true";
 		}

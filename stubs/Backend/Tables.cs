@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Backend
 {
-	public class Account { public int id; public string user, email, nickname, password, state; }
+	public class Account { public int id, codesSent; public string user, email, nickname, password, state; }
 	public class Room { public int ID; public string RoomName, Keywords = "", BaseRoom = ""; public int RoomOwnerUserID, HostID; public bool isPublic; public string thumb1 = "", thumb2 = "", thumb3 = ""; public int thumb1type, thumb2type, thumb3type; }
 	public class Permission { public int ID, RoomID, AccountID; public string Level; }
 	public class FileRow

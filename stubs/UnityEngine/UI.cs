@@ -94,7 +94,12 @@ namespace UnityEngine.UI
 		string typed = "";
 		public OnChangeEvent onValueChanged { get; } = new OnChangeEvent();
 		public SubmitEvent onEndEdit { get; } = new SubmitEvent();
-		public string text { get { return typed; } set { string v = value ?? ""; if (typed == v) return; typed = v; onValueChanged.Invoke(v); } }
+		public Text textComponent { get; set; }
+		public string text
+		{
+			get { return typed; }
+			set { string v = value ?? ""; if (typed == v) return; typed = v; if (textComponent != null) textComponent.text = v; onValueChanged.Invoke(v); }
+		}
 	}
 
 	public class Dropdown : Selectable

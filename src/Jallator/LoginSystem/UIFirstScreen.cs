@@ -146,6 +146,7 @@ namespace Jallator.LoginSystem
             //shows the password menu but greys out the password and changes the text to reflect that they should look to their email.
 			else if (w.text.Contains("true2::"))
 			{
+				PlayerPrefs.SetString (LoginSystem.Settings.accountKey, username);
 				passwordWindow.Show();
 				passwordWindow.passwordIncorrect.enabled = true;
 				passwordWindow.passwordIncorrect.text = "Please confirm password via email from ME 3, and then continue.";

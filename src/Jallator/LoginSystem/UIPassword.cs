@@ -54,7 +54,7 @@ namespace Jallator.LoginSystem{
 				OnStart();
 			}
 			base.Show ();
-			userName.text = PlayerPrefs.GetString (LoginSystem.Settings.accountID);
+			userName.text = PlayerPrefs.GetString (LoginSystem.Settings.accountKey);
 			passwordIncorrect.enabled = false;
 			password.text = string.Empty;
 		}
@@ -155,11 +155,11 @@ namespace Jallator.LoginSystem{
                 EventHandler.Execute("OnFailedToCreateAccount");
                 yield break;
             }
-            LoginSystem.logger.LogInfo("[CreateAccount]: Trying to resend a activation for username: " + PlayerPrefs.GetString(LoginSystem.Settings.accountID) + "!");
+            LoginSystem.logger.LogInfo("[CreateAccount]: Trying to resend a activation for username: " + PlayerPrefs.GetString(LoginSystem.Settings.accountKey) + "!");
             WWWForm newForm = new WWWForm();
-            newForm.AddField("name", PlayerPrefs.GetString(LoginSystem.Settings.accountID));
+            newForm.AddField("name", PlayerPrefs.GetString(LoginSystem.Settings.accountKey));
             newForm.AddField("password", PlayerPrefs.GetString(LoginSystem.Settings.password));
-            newForm.AddField("email", PlayerPrefs.GetString(LoginSystem.Settings.accountID));
+            newForm.AddField("email", PlayerPrefs.GetString(LoginSystem.Settings.accountKey));
             newForm.AddField("nickname", PlayerPrefs.GetString(LoginSystem.Settings.nickName)); 
             WWW w = new WWW(LoginSystem.Settings.serverAddress + "/" + LoginSystem.Settings.reSendActiveCodePHP, newForm);
             while (!w.isDone)

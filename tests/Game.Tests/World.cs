@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Backend;
+using Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>A fresh world for each test: the engine emptied, a new backend stand-in with its own file server, the first scene loaded.</summary>
+	public static class World
+	{
+		static Server server;
+		public static Tables Db { get { return server.Db; } }
+		public static string Files;
+		public static StringWriter Trace;
+
+		public static FirstScene Start(Action<SceneBuilder> more = null, Action<Tables> rows = null)
+		{
+			if (server != null) server.Stop();
+			PhotonNetwork.Disconnect();
+			EngineLoop.Reset();
+			Files = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			ftp.ServerFolder = Files;
+			string cache = Path.Combine(Application.persistentDataPath, "Library");
+			if (Directory.Exists(cache)) Directory.Delete(cache, true);
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			server = new Server("http://127.0.0.1:" + port + "/", Files);
+			server.Start();
+			if (rows != null) rows(server.Db);
+			EngineLoop.Log = Trace = new StringWriter();
+			return FirstScene.Load("http://127.0.0.1:" + port, more);
+		}
+
+		public static Account User(string email, string nickname = "Ann", string state = "verified", string password = "pw")
+		{
+			var a = new Account { id = Db.NextID(), user = email, email = email, nickname = nickname, password = password, state = state };
+			Db.Accounts.Add(a);
+			return a;
+		}
+
+		public static Room Room(Account owner, string name, bool isPublic = false, string level = "Owner", Account member = null)
+		{
+			var r = new Room { ID = Db.NextID(), RoomName = name, RoomOwnerUserID = owner.id, HostID = owner.id, isPublic = isPublic, BaseRoom = "Studio" };
+			Db.Rooms.Add(r);
+			Db.Permissions.Add(new Permission { ID = Db.NextID(), RoomID = r.ID, AccountID = owner.id, Level = "Owner" });
+			if (member != null) Db.Permissions.Add(new Permission { ID = Db.NextID(), RoomID = r.ID, AccountID = member.id, Level = level });
+			return r;
+		}
+
+		/// <summary>Runs frames until done holds; fails the test if it never does.</summary>
+		public static void Until(Func<bool> done, int frames = 3000)
+		{
+			Assert.True(EngineLoop.RunUntil(done, frames), "condition not reached; errors: " + string.Join("\n", EngineLoop.Errors) + "\nlog:\n" + Trace);
+		}
+
+		/// <summary>Runs frames long enough for replies to arrive and windows to settle.</summary>
+		public static void Settle(int frames = 300) { EngineLoop.RunUntil(() => false, frames); }
+
+		public static bool Shown(Component window) { return SceneBuilder.Visible(window); }
+		public static T Part<T>(Component window, string field) where T : Component { return SceneBuilder.Child<T>(window, field); }
+		public static void Click(Component window, string button) { Part<UnityEngine.UI.Button>(window, button).onClick.Invoke(); }
+		public static void Type(Component window, string field, string text) { Part<UnityEngine.UI.InputField>(window, field).text = text; }
+	}
+}
