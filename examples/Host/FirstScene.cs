@@ -17,6 +17,10 @@ namespace Host
 		public UIChooseRoom ChooseRoom;
 		public MessageBox Box;
 		public UIPleaseWait Wait;
+		public UIRoomZoom Card;
+		public UIRoom CreateRoom;
+		public UIEditRoomMenu EditMenu;
+		public RoomUpdates Edits;
 
 		/// <summary>Makes the scene's objects; more adds other windows before they are wired and woken.</summary>
 		public static FirstScene Load(string serverAddress, System.Action<SceneBuilder> more = null)
@@ -24,12 +28,16 @@ namespace Host
 			var scene = new FirstScene();
 			var loginObject = new GameObject("LoginSystem");
 			loginObject.SetActive(false);
+			loginObject.AddComponent<Jallator.DontDestroyOnLoad>();
 			scene.Login = loginObject.AddComponent<LoginSystem>();
 			scene.Login.settings.serverAddress = serverAddress;
 			scene.Login.settings.serverDownloadAddress = serverAddress + "/files/";
 			loginObject.SetActive(true);
 
 			var b = scene.Builder = new SceneBuilder("LoginHolder");
+			b.Root.AddComponent<Jallator.DontDestroyOnLoad>();
+			b.Parent = new GameObject("UILogin").transform;
+			b.Parent.SetParent(b.Root.transform, false);
 			scene.Wait = b.Add<UIPleaseWait>("HoldOn");
 			scene.Box = b.Add<MessageBox>(scene.Login.settings.messageBoxWindow);
 			scene.First = b.Add<UIFirstScreen>("FirstScreen");
@@ -40,9 +48,19 @@ namespace Host
 			LambdaButtons lambdas = b.Add<LambdaButtons>("Lambdas", scene.ChooseRoom.transform);
 			scene.ChooseRoom.myLambdas = lambdas;
 			lambdas.prefabButton = b.Prefab("Room Button", "Room Name Text", "Host Text", "Public Icon", "Private Icon", "Description Text", "Room Preview Image");
+			scene.Card = b.Add<UIRoomZoom>("RoomZoom");
+			scene.Card.prefabButton = b.Prefab("File Button", "Info/File Name Text", "Info/Page Text", "Info/Thumb Image", "Description/Text", "Description/FileDescriptionInput", "Description/Delete Button");
+			scene.Card.prefabButton.transform.Find("Description").gameObject.tag = "FileDescriptionPanel";
+			scene.Card.prefabButton.transform.FindDeepChild("Delete Button").gameObject.name = "Delete";
+			scene.CreateRoom = b.Add<UIRoom>("CreateRoom");
+			scene.EditMenu = b.Add<UIEditRoomMenu>("EditRoom");
+			scene.Edits = b.Add<RoomUpdates>("RoomUpdates", scene.Card.transform);
 			if (more != null) more(b);
 			b.Wire();
 			scene.Password.passwordIncorrect.text = "The password is incorrect.";
+			// The room card's edit panel works on the card's own toggle and add-file button.
+			scene.Edits.publicToggle = scene.Card.publicToggle.gameObject;
+			scene.Edits.addFileButton = scene.Card.addFileButton;
 			b.Activate(scene.First);
 			return scene;
 		}

@@ -13,6 +13,8 @@ namespace Host
 	public class SceneBuilder
 	{
 		public readonly GameObject Root;
+		/// <summary>Where Add puts objects when no parent is named.</summary>
+		public Transform Parent;
 		readonly List<Component> built = new List<Component>();
 
 		/// <summary>Starts a scene whose objects sit under an inactive root until Activate.</summary>
@@ -20,13 +22,14 @@ namespace Host
 		{
 			Root = new GameObject(rootName);
 			Root.SetActive(false);
+			Parent = Root.transform;
 		}
 
 		/// <summary>Adds an object with the component T (and a CanvasGroup for windows).</summary>
 		public T Add<T>(string name, Transform parent = null) where T : Component
 		{
 			var go = new GameObject(name);
-			go.transform.SetParent(parent ?? Root.transform, false);
+			go.transform.SetParent(parent ?? Parent, false);
 			if (typeof(UIWidget).IsAssignableFrom(typeof(T))) go.AddComponent<CanvasGroup>();
 			T component = go.AddComponent<T>();
 			built.Add(component);
@@ -49,8 +52,16 @@ namespace Host
 			return prefab;
 		}
 
+		/// <summary>A named part; "Panel/Name Text" makes the panel too.</summary>
 		public static GameObject Part(Transform parent, string name)
 		{
+			int slash = name.IndexOf('/');
+			if (slash > 0)
+			{
+				Transform panel = parent.Find(name.Substring(0, slash)) ?? new GameObject(name.Substring(0, slash)).transform;
+				panel.SetParent(parent, false);
+				return Part(panel, name.Substring(slash + 1));
+			}
 			var go = new GameObject(name);
 			go.transform.SetParent(parent, false);
 			if (name.Contains("Text") || name.Contains("Name")) go.AddComponent<Text>();
@@ -81,7 +92,14 @@ namespace Host
 			if (type == typeof(string)) return "";
 			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
 			if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType) return Activator.CreateInstance(type);
-			if (type == typeof(GameObject)) { var go = new GameObject(name); go.transform.SetParent(parent, false); return go; }
+			if (type == typeof(GameObject))
+			{
+				var go = new GameObject(name);
+				go.transform.SetParent(parent, false);
+				go.AddComponent<RectTransform>();
+				if (name.Contains("Label") || name.Contains("Text")) go.AddComponent<Text>();
+				return go;
+			}
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform) || type == typeof(RectTransform) && parent == null) return null;
 			if (type == typeof(RectTransform)) { var go = new GameObject(name); go.transform.SetParent(parent, false); return go.AddComponent<RectTransform>(); }
 			Component existing = type.Assembly == typeof(GameObject).Assembly ? null : built.FirstOrDefault(b => b.GetType() == type) ?? (Component)UnityEngine.Object.FindObjectOfType(type);

@@ -47,7 +47,7 @@ namespace Game.Tests
 			Settle();
 			s.TypeEmail("bob@x.org");
 			Until(() => !Shown(s.First));
-			Assert.True(Shown(s.Builder.Root.transform.Find(window)));
+			Assert.True(Shown(s.Builder.Root.transform.FindDeepChild(window)));
 			Assert.Equal("bob@x.org", PlayerPrefs.GetString("accountKey"));
 			Assert.Equal(state == "unverified", s.Password.passwordIncorrect.text.StartsWith("Please confirm"));
 		}

@@ -55,6 +55,18 @@ namespace Game.Tests
 			return r;
 		}
 
+		/// <summary>Starts with the account's saved login, so the app opens on its room list.</summary>
+		public static FirstScene LoggedIn(Action<Tables> rows, out Account me)
+		{
+			FirstScene s = Start();
+			me = User("ann@x.org");
+			rows(Db);
+			PlayerPrefs.SetString("accountKey", me.user);
+			PlayerPrefs.SetString("password", "pw");
+			Until(() => Shown(s.ChooseRoom) && !Shown(s.Wait));
+			return s;
+		}
+
 		/// <summary>Runs frames until done holds; fails the test if it never does.</summary>
 		public static void Until(Func<bool> done, int frames = 3000)
 		{

@@ -116,7 +116,7 @@ namespace Jallator.LoginSystem
 		}
 
 		[Header("Window names")]
-		public string chooseRoomWindow = "ChooseRoom";
+		public string chooseRoomWindow = "Choose Room";
 		public string loginWindow = "Password";
 		public string messageBoxWindow = "MessageBox";
 		public string updateOptionsWindow = "UpdateOptions";

@@ -58,6 +58,7 @@ namespace Jallator.LoginSystem {
             });
             Debug.Log("hosting added!!!!!!!!!!!!!!!!!!!");
             createNewRoomButton.onClick.AddListener (LoginCreateNewRoom);
+            EventHandler.Register ("OnCreateRoom", GoToCreateNewRoom);
             // Every start resets the stored public-rooms choice to "False", whatever the toggle
             // shows.
             PlayerPrefs.SetString (LoginSystem.Settings.includePublicRoomsForHosting, "False");
