@@ -21,6 +21,7 @@ namespace Host
 		public UIRoom CreateRoom;
 		public UIEditRoomMenu EditMenu;
 		public RoomUpdates Edits;
+		public Elnonia.NativeGallery.NativeGalleryController Gallery;
 
 		/// <summary>Makes the scene's objects; more adds other windows before they are wired and woken.</summary>
 		public static FirstScene Load(string serverAddress, System.Action<SceneBuilder> more = null)
@@ -54,13 +55,18 @@ namespace Host
 			scene.Card.prefabButton.transform.FindDeepChild("Delete Button").gameObject.name = "Delete";
 			scene.CreateRoom = b.Add<UIRoom>("CreateRoom");
 			scene.EditMenu = b.Add<UIEditRoomMenu>("EditRoom");
-			scene.Edits = b.Add<RoomUpdates>("RoomUpdates", scene.Card.transform);
+			scene.Edits = b.AddTo<RoomUpdates>(scene.Card.gameObject);
+			scene.Gallery = b.Add<Elnonia.NativeGallery.NativeGalleryController>("NativeGallery");
+			scene.Gallery.editorGalleryMulti = b.Add<Elnonia.NativeGallery.EditorGalleryMultiUI>("EditorGalleryMulti", scene.Gallery.transform);
+			scene.Gallery.editorGalleryMulti.gameObject.SetActive(false);
 			if (more != null) more(b);
 			b.Wire();
 			scene.Password.passwordIncorrect.text = "The password is incorrect.";
 			// The room card's edit panel works on the card's own toggle and add-file button.
 			scene.Edits.publicToggle = scene.Card.publicToggle.gameObject;
 			scene.Edits.addFileButton = scene.Card.addFileButton;
+			SceneBuilder.Part(scene.Edits.warningOBJ.transform, "Warning Text");
+			scene.Edits.warningOBJ.SetActive(false);
 			b.Activate(scene.First);
 			return scene;
 		}

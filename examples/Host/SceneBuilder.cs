@@ -36,6 +36,14 @@ namespace Host
 			return component;
 		}
 
+		/// <summary>Adds the component T to an object already in the scene.</summary>
+		public T AddTo<T>(GameObject go) where T : Component
+		{
+			T component = go.AddComponent<T>();
+			built.Add(component);
+			return component;
+		}
+
 		public T Get<T>() where T : Component { return built.OfType<T>().FirstOrDefault(c => c.GetType() == typeof(T)); }
 
 		/// <summary>A prefab: an object outside the live scene whose children are named parts (Text, Image, Button by their names).</summary>

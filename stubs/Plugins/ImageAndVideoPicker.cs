@@ -30,14 +30,21 @@ public static class PickerEventListener
 	public static event Action<string> onError;
 	public static event Action onCancel;
 
-	internal static void Cancel() { if (onCancel != null) onCancel(); }
+	internal static void Cancel() { Raise(onCancel); }
 
 	internal static void Select(string path, ImageAndVideoPicker.ImageOrientation orientation)
 	{
-		if (onImageSelect != null) onImageSelect(path, orientation);
-		if (onImageLoad == null) return;
+		Raise(onImageSelect, path, orientation);
 		var texture = new Texture2D(2, 2);
-		if (texture.LoadImage(File.ReadAllBytes(path))) onImageLoad(path, texture, orientation);
-		else if (onError != null) onError("Cannot load " + path);
+		if (texture.LoadImage(File.ReadAllBytes(path))) Raise(onImageLoad, path, texture, orientation);
+		else Raise(onError, "Cannot load " + path);
+	}
+
+	/// <summary>Calls each listener whose object still exists.</summary>
+	static void Raise(Delegate listeners, params object[] args)
+	{
+		if (listeners == null) return;
+		foreach (Delegate d in listeners.GetInvocationList())
+			if (!(d.Target is UnityEngine.Object) || (UnityEngine.Object)d.Target != null) d.DynamicInvoke(args);
 	}
 }

@@ -50,7 +50,7 @@ namespace Paroxe.PdfRenderer
 		public Texture2D RenderPageToTexture(PDFPage page, int width, int height)
 		{
 			lock (DocLib.Instance)
-				using (var reader = DocLib.Instance.GetDocReader(page.document.bytes, new PageDimensions(width, height)))
+				using (var reader = DocLib.Instance.GetDocReader(page.document.bytes, new PageDimensions(Math.Min(width, height), Math.Max(width, height))))
 				using (var pageReader = reader.GetPageReader(page.index))
 				{
 					int w = pageReader.GetPageWidth(), h = pageReader.GetPageHeight();

@@ -102,7 +102,7 @@ namespace Jallator.LoginSystem
 		public string photos360MonoLocal = "Photos360";
 		public string pdfsLocal = "PDFs";
 		public string objLocal = "OBJs";
-		public string thumbNailDirectoryName = "Thumbnails";
+		public string thumbNailDirectoryName = "Thumbnails/";
 		public string photosLocalThumbnails = "Photos/Thumbnails";
 		public string photos360MonoLocalThumbnails = "Photos360/Thumbnails";
 		public string pdfsLocalThumbnails = "PDFs/Thumbnails";
