@@ -10,7 +10,7 @@ public enum PhotonLogLevel { ErrorsOnly, Informational, Full }
 
 public class ServerSettings
 {
-	public string AppID = "";
+	public string AppID = "in-process-cloud";
 }
 
 public class PhotonPlayer
@@ -73,7 +73,6 @@ public static class PhotonNetwork
 {
 	internal const int LocalPlayerID = 1;
 	static ClientState state = ClientState.PeerCreated;
-	static float readyAt;
 	static string room;
 	static readonly HashSet<string> rooms = new HashSet<string>();
 	static readonly List<Action> pending = new List<Action>();
@@ -86,10 +85,13 @@ public static class PhotonNetwork
 	public static string playerName { get; set; }
 	public static string ServerAddress { get { return connected ? "in-process" : ""; } }
 
-	public static ClientState connectionStateDetailed { get { return state == ClientState.ConnectingToNameServer && Time.time >= readyAt ? ClientState.ConnectedToMaster : state; } }
-	public static bool connected { get { return connectionStateDetailed != ClientState.PeerCreated && connectionStateDetailed != ClientState.ConnectingToNameServer; } }
-	public static bool connecting { get { return connectionStateDetailed == ClientState.ConnectingToNameServer; } }
-	public static bool connectedAndReady { get { return connectionStateDetailed == ClientState.ConnectedToMaster || state == ClientState.Joined; } }
+	/// <summary>While set, connecting fails as it does with no network.</summary>
+	public static bool CloudUnreachable;
+
+	public static ClientState connectionStateDetailed { get { return state; } }
+	public static bool connected { get { return state != ClientState.PeerCreated && state != ClientState.ConnectingToNameServer; } }
+	public static bool connecting { get { return state == ClientState.ConnectingToNameServer; } }
+	public static bool connectedAndReady { get { return state == ClientState.ConnectedToMaster || state == ClientState.Joined; } }
 
 	public static PhotonPlayer[] playerList
 	{
@@ -111,7 +113,13 @@ public static class PhotonNetwork
 			UnityEngine.Object.DontDestroyOnLoad(handler);
 		}
 		state = ClientState.ConnectingToNameServer;
-		readyAt = Time.time + Time.deltaTime;
+		pending.Add(() =>
+		{
+			if (state != ClientState.ConnectingToNameServer) return;
+			if (!CloudUnreachable) { state = ClientState.ConnectedToMaster; return; }
+			state = ClientState.PeerCreated;
+			Broadcast("OnFailedToConnectToPhoton", "ExceptionOnConnect");
+		});
 		return true;
 	}
 

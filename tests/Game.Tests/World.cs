@@ -23,6 +23,8 @@ namespace Game.Tests
 		{
 			if (server != null) server.Stop();
 			PhotonNetwork.Disconnect();
+			PhotonNetwork.CloudUnreachable = false;
+			PhotonNetwork.OpenRooms.Clear();
 			EngineLoop.Reset();
 			Files = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 			ftp.ServerFolder = Files;
