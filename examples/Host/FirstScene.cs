@@ -22,6 +22,15 @@ namespace Host
 		public UIEditRoomMenu EditMenu;
 		public RoomUpdates Edits;
 		public Elnonia.NativeGallery.NativeGalleryController Gallery;
+		public UIChooseGuest Guests;
+		public UIAddGuest AddGuest;
+		public UIAddGuestPublic AddPublicGuest;
+		public UIUpdateGuest UpdateGuest;
+		public UIGroups Groups;
+		public UIGroupEdit GroupEdit;
+		public UIAddGroupGuest AddMember;
+		public UIUpdateGroupMember UpdateMember;
+		public UIAddRoomGroups RoomGroups;
 
 		/// <summary>Makes the scene's objects; more adds other windows before they are wired and woken.</summary>
 		public static FirstScene Load(string serverAddress, System.Action<SceneBuilder> more = null)
@@ -53,6 +62,26 @@ namespace Host
 			scene.Card.prefabButton = b.Prefab("File Button", "Info/File Name Text", "Info/Page Text", "Info/Thumb Image", "Description/Text", "Description/FileDescriptionInput", "Description/Delete Button");
 			scene.Card.prefabButton.transform.Find("Description").gameObject.tag = "FileDescriptionPanel";
 			scene.Card.prefabButton.transform.FindDeepChild("Delete Button").gameObject.name = "Delete";
+			GameObject contact = b.Prefab("Contact Button", "Info/ContactName", "Info/Permission", "Info/Email");
+			GameObject group = b.Prefab("Group Button", "GroupName");
+			group.AddComponent<ButtonGroup>();
+			GameObject member = b.Prefab("Member Button", "ContactName", "Permission");
+			member.AddComponent<ButtonGroupContact>();
+			scene.Guests = b.Add<UIChooseGuest>("ChooseGuest");
+			scene.Guests.prefabButton = contact;
+			scene.Guests.prefabGroupButton = group;
+			(scene.AddGuest = b.Add<UIAddGuest>("AddGuest")).prefabButton = contact;
+			(scene.UpdateGuest = b.Add<UIUpdateGuest>("UpdateGuest")).prefabButton = contact;
+			(scene.UpdateMember = b.Add<UIUpdateGroupMember>("UpdateMember")).prefabButton = contact;
+			scene.AddPublicGuest = b.Add<UIAddGuestPublic>("AddPublicGuest");
+			scene.AddPublicGuest.prefabButton = contact;
+			scene.AddPublicGuest.emailToAdd = b.Add<InputField>("emailToAdd", scene.AddPublicGuest.transform);
+			// The e-mail label is the text the input field shows.
+			scene.AddPublicGuest.emailToAdd.textComponent = scene.AddPublicGuest.emailText = b.Add<Text>("emailText", scene.AddPublicGuest.emailToAdd.transform);
+			(scene.Groups = b.Add<UIGroups>("Groups")).prefabButton = group;
+			(scene.RoomGroups = b.Add<UIAddRoomGroups>("RoomGroups")).prefabButton = group;
+			(scene.GroupEdit = b.Add<UIGroupEdit>("GroupEdit")).prefabButton = member;
+			scene.AddMember = b.Add<UIAddGroupGuest>("AddMember");
 			scene.CreateRoom = b.Add<UIRoom>("CreateRoom");
 			scene.EditMenu = b.Add<UIEditRoomMenu>("EditRoom");
 			scene.Edits = b.AddTo<RoomUpdates>(scene.Card.gameObject);

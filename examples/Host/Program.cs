@@ -29,7 +29,11 @@ namespace Host
 		}
 
 		/// <summary>Runs frames until the server has answered and the windows have settled.</summary>
-		static void Settle() { EngineLoop.RunUntil(() => false, 300); }
+		static void Settle()
+		{
+			int quiet = 0;
+			EngineLoop.RunUntil(() => (quiet = EngineLoop.PendingRequests > 0 ? 0 : quiet + 1) > 60, 20000);
+		}
 
 		static void Print(string step)
 		{

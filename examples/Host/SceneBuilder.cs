@@ -46,7 +46,7 @@ namespace Host
 
 		public T Get<T>() where T : Component { return built.OfType<T>().FirstOrDefault(c => c.GetType() == typeof(T)); }
 
-		/// <summary>A prefab: an object outside the live scene whose children are named parts (Text, Image, Button by their names).</summary>
+		/// <summary>A prefab: an object outside the live scene whose children are named parts (a Button, Image, InputField or Text by their names).</summary>
 		public GameObject Prefab(string name, params string[] parts)
 		{
 			var holder = Root.transform.Find("Prefabs") ?? new GameObject("Prefabs").transform;
@@ -72,10 +72,10 @@ namespace Host
 			}
 			var go = new GameObject(name);
 			go.transform.SetParent(parent, false);
-			if (name.Contains("Text") || name.Contains("Name")) go.AddComponent<Text>();
-			else if (name.Contains("Button") || name.Contains("Toggle")) { go.AddComponent<Button>(); Part(go.transform, "Image").AddComponent<Image>(); }
+			if (name.Contains("Button") || name.Contains("Toggle")) { go.AddComponent<Button>(); Part(go.transform, "Image"); }
 			else if (name.Contains("Input")) go.AddComponent<InputField>();
-			else go.AddComponent<Image>();
+			else if (name.Contains("Image") || name.Contains("Icon")) go.AddComponent<Image>();
+			else go.AddComponent<Text>();
 			return go;
 		}
 
@@ -106,6 +106,8 @@ namespace Host
 				go.transform.SetParent(parent, false);
 				go.AddComponent<RectTransform>();
 				if (name.Contains("Label") || name.Contains("Text")) go.AddComponent<Text>();
+				if (name.Contains("Button")) go.AddComponent<Button>();
+				if (name.Contains("Toggle")) go.AddComponent<Toggle>();
 				return go;
 			}
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform) || type == typeof(RectTransform) && parent == null) return null;

@@ -99,8 +99,14 @@ namespace Backend
 			Func<NameValueCollection, string> script;
 			if (!scripts.TryGetValue(Path.GetFileName(path), out script)) { Reply(context, 404, new byte[0], "text/plain"); return; }
 			string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-			NameValueCollection form = HttpUtility.ParseQueryString(body);
-			form.Add(HttpUtility.ParseQueryString(context.Request.Url.Query));
+			// Field names are case-sensitive: some forms carry both roomID and RoomID.
+			var form = new NameValueCollection(StringComparer.Ordinal);
+			foreach (string pair in (body + "&" + context.Request.Url.Query.TrimStart('?')).Split('&'))
+			{
+				if (pair == "") continue;
+				int eq = pair.IndexOf('=');
+				form[HttpUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq))] = eq < 0 ? "" : HttpUtility.UrlDecode(pair.Substring(eq + 1));
+			}
 			string text;
 			lock (Db) text = script(form);
 			Reply(context, 200, Encoding.UTF8.GetBytes(text), "text/plain; charset=utf-8");

@@ -66,6 +66,20 @@ namespace Game.Tests
 			PlayerPrefs.SetString("accountKey", me.user);
 			PlayerPrefs.SetString("password", "pw");
 			Until(() => Shown(s.ChooseRoom) && !Shown(s.Wait));
+			Settle();
+			return s;
+		}
+
+		/// <summary>Logged in as Ann, owner of the room Lab, whose card is open.</summary>
+		public static FirstScene OnCard(out Account me, out Room lab)
+		{
+			Room room = null;
+			FirstScene s = LoggedIn(db => room = Room(db.Accounts[0], "Lab"), out me);
+			lab = room;
+			Until(() => SceneBuilder.Rooms().Count == 1);
+			GameObject.FindGameObjectWithTag("Temporary Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Until(() => PlayerPrefs.GetString("Photos360") == "Finished Downloading");
+			Settle();
 			return s;
 		}
 
@@ -75,8 +89,12 @@ namespace Game.Tests
 			Assert.True(EngineLoop.RunUntil(done, frames), "condition not reached; errors: " + string.Join("\n", EngineLoop.Errors) + "\nlog:\n" + Trace);
 		}
 
-		/// <summary>Runs frames long enough for replies to arrive and windows to settle.</summary>
-		public static void Settle(int frames = 300) { EngineLoop.RunUntil(() => false, frames); }
+		/// <summary>Runs frames until no reply has been awaited for the given number of frames in a row.</summary>
+		public static void Settle(int frames = 30)
+		{
+			int quiet = 0;
+			EngineLoop.RunUntil(() => (quiet = EngineLoop.PendingRequests > 0 ? 0 : quiet + 1) > frames, 20000);
+		}
 
 		public static bool Shown(Component window) { return SceneBuilder.Visible(window); }
 		public static T Part<T>(Component window, string field) where T : Component { return SceneBuilder.Child<T>(window, field); }

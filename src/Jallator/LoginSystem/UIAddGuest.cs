@@ -52,6 +52,7 @@ namespace Jallator.LoginSystem
 		public MessageBox messagebox;
 		void Start() 
 		{
+			EventHandler.Register("OnCancelGuest", Close);
 			okButton.onClick.AddListener(inviteGuest);
 			cancelButton.onClick.AddListener(CancelGuestListSave);
 

@@ -91,6 +91,7 @@ namespace Jallator.LoginSystem
         // Use this for initialization
         private void Start()
         {
+            EventHandler.Register("OnCancelGuest", LoginOKGuest);
             if (roomZoomWindow == null)
             {
                 LoginSystem.logger.LogError("[UI Choose Guest] No roomZoom window found - edit in unity to make sure reference is there!");

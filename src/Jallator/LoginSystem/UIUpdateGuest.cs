@@ -46,6 +46,7 @@ namespace Jallator.LoginSystem
 
         private void Start()
         {
+            EventHandler.Register("OnCancelGuest", Close);
 
             okButton.onClick.AddListener(updateGuest);
             cancelButton.onClick.AddListener(CancelGuestListSave);
