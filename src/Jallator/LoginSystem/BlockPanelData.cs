@@ -16,21 +16,50 @@ namespace Jallator.LoginSystem
 		public string lastRoomAttended;
 		public Text nameOfPlayerInRelationship;
 
+		void Start()
+		{
+			Wire("InRoomPrivelageButton", ToggleBlockOnGreet);
+			Wire("Player1PermissionButton", ToggleBlockFromHostedRooms);
+			Wire("Player2PermissionButton", ToggleBlockFromOwnedRooms);
+		}
+
+		void Wire(string buttonName, UnityEngine.Events.UnityAction toggle)
+		{
+			GameObject button = gameObject.FindChild(buttonName, true);
+			if (button != null) {
+				button.GetComponent<Button>().onClick.AddListener(toggle);
+			}
+		}
+
+		/// <summary>
+		/// A blocked flag shows its button red, an allowed one green.
+		/// </summary>
+		void ShowFlag(string buttonName, int flag)
+		{
+			GameObject button = gameObject.FindChild(buttonName, true);
+			if (button != null) {
+				button.GetComponentInChildren<Image>().color = flag == 2 ? Color.red : Color.green;
+			}
+		}
+
 		public void ToggleBlockOnGreet()
 		{
 			theRelationship.BlockOnGreet = theRelationship.BlockOnGreet == 2 ? 1 : 2;
+			ShowFlag("InRoomPrivelageButton", theRelationship.BlockOnGreet);
 			StartCoroutine(SaveRelationship());
 		}
 
 		public void ToggleBlockFromHostedRooms()
 		{
 			theRelationship.BlockFromHostedRooms = theRelationship.BlockFromHostedRooms == 2 ? 1 : 2;
+			ShowFlag("Player1PermissionButton", theRelationship.BlockFromHostedRooms);
 			StartCoroutine(SaveRelationship());
 		}
 
 		public void ToggleBlockFromOwnedRooms()
 		{
 			theRelationship.BlockFromOwnedRooms = theRelationship.BlockFromOwnedRooms == 2 ? 1 : 2;
+			ShowFlag("Player2PermissionButton", theRelationship.BlockFromOwnedRooms);
 			StartCoroutine(SaveRelationship());
 		}
 
