@@ -181,10 +181,7 @@ namespace Game.Tests
 			SyncText seen = Avatar("Ann as others see her", 3, 10);
 			mine.gameObject.SetActive(true);
 			seen.gameObject.SetActive(true);
-			PhotonNetwork.ConnectUsingSettings("0.9");
-			Until(() => PhotonNetwork.connectedAndReady);
-			PhotonNetwork.OpenRooms.Add("room");
-			PhotonNetwork.JoinRoom("room");
+			JoinRoom();
 			Until(() => seen.myName == "Ann");
 			Assert.Equal("Ann", seen.nameTag.text);
 			mine.AddBlockedID(bob.id);

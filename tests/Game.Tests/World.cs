@@ -83,6 +83,16 @@ namespace Game.Tests
 			return s;
 		}
 
+		/// <summary>Joins a room that other players hold open, as the network would (no scene load).</summary>
+		public static void JoinRoom()
+		{
+			PhotonNetwork.ConnectUsingSettings("0.9");
+			Until(() => PhotonNetwork.connectedAndReady);
+			PhotonNetwork.OpenRooms.Add("room");
+			PhotonNetwork.JoinRoom("room");
+			Until(() => PhotonNetwork.connectionStateDetailed == ClientState.Joined);
+		}
+
 		/// <summary>Runs frames until done holds; fails the test if it never does.</summary>
 		public static void Until(Func<bool> done, int frames = 3000)
 		{

@@ -650,7 +650,7 @@ namespace ExitGames.Demos.DemoPunVoice
                 // The coroutine receives the bare file name, the remote path including the file
                 // name, and the full local path. On Android localLocation has already been
                 // prefixed with persistentDataPath, so the existence check polls the real file.
-                StartCoroutine(this.updateThumb1(UIRoom.GetFileName(localLocation), uploadLocation + filename, localLocation));
+                StartCoroutine(this.updateThumb1(UIRoom.GetFileName(localLocation), uploadLocation + filename + ".png", localLocation));
             }
             
         }
