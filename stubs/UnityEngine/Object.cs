@@ -177,7 +177,7 @@ namespace UnityEngine
 				{
 					if (t == typeof(Behaviour) || t == typeof(MonoBehaviour)) continue;
 					if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-					if (f.IsNotSerialized || f.IsInitOnly && !engine) continue;
+					if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly && !engine) continue;
 					object value = f.GetValue(from);
 					if (value is Events.UnityEventBase) continue;
 					f.SetValue(to, Remap(value, map));

@@ -90,7 +90,7 @@ namespace Game.Tests
 			Transform row = Rows(s.GroupEdit.mainPanel).Single(r => r != null && r.gameObject != null && r.FindDeepChild("ContactName").GetComponent<Text>().text != "");
 			Assert.Equal("Bob", Label(row, "ContactName"));
 			Assert.Equal("Attendee", Label(row, "Permission"));
-			Assert.Equal(1, Object.FindObjectsOfType<ButtonGroupContact>().Length);
+			Assert.Single(Object.FindObjectsOfType<ButtonGroupContact>());
 			row.GetComponent<Button>().onClick.Invoke();
 			Assert.Equal(bob.id, PlayerPrefs.GetInt("groupContactMemerID"));
 			Assert.Equal("Bob", PlayerPrefs.GetString("groupContactMemberNickName"));
