@@ -44,8 +44,6 @@ namespace Host
 			return component;
 		}
 
-		public T Get<T>() where T : Component { return built.OfType<T>().FirstOrDefault(c => c.GetType() == typeof(T)); }
-
 		/// <summary>A prefab: an object outside the live scene whose children are named parts (a Button, Image, InputField or Text by their names).</summary>
 		public GameObject Prefab(string name, params string[] parts)
 		{
