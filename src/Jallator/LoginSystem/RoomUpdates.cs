@@ -8,7 +8,6 @@ namespace Jallator.LoginSystem
     using System.IO;
     using UnityEngine;
     using UnityEngine.UI;
-    using ImageAndVideoPicker;
 
     #endregion
 
