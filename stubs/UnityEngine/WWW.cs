@@ -18,6 +18,7 @@ namespace UnityEngine
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task task;
+		readonly int startFrame = EngineLoop.frame;
 		string textValue = "", errorValue;
 
 		public WWW(string url, WWWForm form)
@@ -38,7 +39,8 @@ namespace UnityEngine
 			finally { System.Threading.Interlocked.Decrement(ref EngineLoop.pendingRequests); }
 		}
 
-		public bool isDone { get { return task.IsCompleted; } }
+		// As in Unity, a request is never done in the frame that sent it.
+		public bool isDone { get { return task.IsCompleted && EngineLoop.frame > startFrame; } }
 		public string text { get { return isDone ? textValue : ""; } }
 		public string error { get { return isDone ? errorValue : null; } }
 		public void Dispose() { }
