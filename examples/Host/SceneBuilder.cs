@@ -100,20 +100,25 @@ namespace Host
 			if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType) return Activator.CreateInstance(type);
 			if (type == typeof(GameObject))
 			{
-				var go = new GameObject(name);
-				go.transform.SetParent(parent, false);
-				go.AddComponent<RectTransform>();
+				GameObject go = Child(name, parent).gameObject;
 				if (name.Contains("Label") || name.Contains("Text")) go.AddComponent<Text>();
 				if (name.Contains("Button")) go.AddComponent<Button>();
 				if (name.Contains("Toggle")) go.AddComponent<Toggle>();
 				return go;
 			}
-			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform) || type == typeof(RectTransform) && parent == null) return null;
-			if (type == typeof(RectTransform)) { var go = new GameObject(name); go.transform.SetParent(parent, false); return go.AddComponent<RectTransform>(); }
+			if (type == typeof(RectTransform)) return Child(name, parent);
+			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return null;
 			Component existing = type.Assembly == typeof(GameObject).Assembly ? null : built.FirstOrDefault(b => b.GetType() == type) ?? (Component)UnityEngine.Object.FindObjectOfType(type);
 			if (existing != null) return existing;
 			MethodInfo add = typeof(SceneBuilder).GetMethod("Add").MakeGenericMethod(type);
 			return add.Invoke(this, new object[] { name, parent });
+		}
+
+		static RectTransform Child(string name, Transform parent)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent, false);
+			return go.AddComponent<RectTransform>();
 		}
 
 		/// <summary>Wires the scene and wakes it (Awake and OnEnable now, Start on the first frame); windows other than shown start hidden.</summary>

@@ -48,20 +48,23 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	public bool isMine { get { return ownerId == PhotonNetwork.LocalPlayerID; } }
 	public PhotonPlayer owner { get { return ownerId == 0 ? null : new PhotonPlayer(ownerId); } }
 
+	/// <summary>The owner writes its observed components; every other copy of the view reads them back in order.</summary>
 	internal void Serialize()
 	{
-		var observed = GetComponents().Where(c => PhotonNetwork.Method(c, "OnPhotonSerializeView") != null).ToList();
 		var values = new List<object>();
-		foreach (Component c in observed) PhotonNetwork.Call(PhotonNetwork.Method(c, "OnPhotonSerializeView"), c, new object[] { new PhotonStream(true, values), new PhotonMessageInfo() });
+		Observe(new PhotonStream(true, values));
 		foreach (PhotonView copy in UnityEngine.Object.FindObjectsOfType<PhotonView>().Where(v => v.viewID == viewID && !v.isMine))
-		{
-			var stream = new PhotonStream(false, values);
-			foreach (Component c in copy.GetComponents().Where(c => PhotonNetwork.Method(c, "OnPhotonSerializeView") != null))
-				PhotonNetwork.Call(PhotonNetwork.Method(c, "OnPhotonSerializeView"), c, new object[] { stream, new PhotonMessageInfo() });
-		}
+			copy.Observe(new PhotonStream(false, values));
 	}
 
-	IEnumerable<Component> GetComponents() { return gameObject.GetComponentsInChildren<MonoBehaviour>().Where(c => c.gameObject == gameObject); }
+	void Observe(PhotonStream stream)
+	{
+		foreach (MonoBehaviour c in gameObject.GetComponentsInChildren<MonoBehaviour>().Where(c => c.gameObject == gameObject))
+		{
+			var m = PhotonNetwork.Method(c, "OnPhotonSerializeView");
+			if (m != null) PhotonNetwork.Call(m, c, new object[] { stream, new PhotonMessageInfo() });
+		}
+	}
 }
 
 public static class GameObjectExtensions
