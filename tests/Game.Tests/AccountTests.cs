@@ -17,7 +17,7 @@ namespace Game.Tests
 
 		FirstScene LoggedIn()
 		{
-			FirstScene s = Start(b =>
+			return World.LoggedIn(db => { }, out ann, b =>
 			{
 				hub = b.Add<UIUpdateAccount>("UpdateAccount");
 				options = b.Add<UIUpdateOptions>("UpdateOptions");
@@ -28,11 +28,6 @@ namespace Game.Tests
 				EngineLoop.SetField(options, "nicknameInputField", input);
 				EngineLoop.SetField(options, "nickname", input.textComponent);
 			});
-			ann = User("ann@x.org");
-			PlayerPrefs.SetString("accountKey", ann.user);
-			PlayerPrefs.SetString("password", "pw");
-			Until(() => Shown(s.ChooseRoom) && !Shown(s.Wait));
-			return s;
 		}
 
 		[Fact]

@@ -28,18 +28,11 @@ namespace Game.Tests
 
 		FirstScene OnCard()
 		{
-			FirstScene s = Start(b =>
+			return World.OnCard(out me, out lab, more: b =>
 			{
 				lostIn = b.Add<UIConnectionLostInRoom>("ConnectionLostInRoom");
 				lostOut = b.Add<UIConnectionLostOutOfRoom>("ConnectionLostOutOfRoom");
 			});
-			me = User("ann@x.org");
-			lab = Room(me, "Lab");
-			PlayerPrefs.SetString("accountKey", me.user);
-			PlayerPrefs.SetString("password", "pw");
-			Until(() => SceneBuilder.Rooms().Count == 1);
-			GameObject.FindGameObjectWithTag("Temporary Button").GetComponent<Button>().onClick.Invoke();
-			return s;
 		}
 
 		string Key { get { return me.id + "." + lab.ID + ".Lab"; } }

@@ -18,14 +18,8 @@ namespace Game.Tests
 		/// <summary>Logged in with the room Lab (given permission) open on its card.</summary>
 		FirstScene OnCard(string permission = "Owner")
 		{
-			FirstScene s = LoggedIn(db =>
-			{
-				Account owner = permission == "Owner" ? Db.Accounts[0] : User("bob@x.org", "Bob");
-				lab = Room(owner, "Lab", level: permission, member: permission == "Owner" ? null : Db.Accounts[0]);
-			}, out me);
-			Until(() => SceneBuilder.Rooms().Count == 1);
-			GameObject.FindGameObjectWithTag("Temporary Button").GetComponent<Button>().onClick.Invoke();
-			Until(() => Shown(s.Card) && Shown(s.ChooseRoom) == false);
+			FirstScene s = World.OnCard(out me, out lab, permission);
+			Assert.True(Shown(s.Card) && !Shown(s.ChooseRoom));
 			return s;
 		}
 

@@ -20,16 +20,7 @@ namespace Game.Tests
 
 		FirstScene OnCard(string permission = "Owner", System.Action<Tables> rows = null)
 		{
-			FirstScene s = LoggedIn(db =>
-			{
-				Account owner = permission == "Owner" ? Db.Accounts[0] : User("bob@x.org", "Bob");
-				lab = Room(owner, "Lab", level: permission, member: permission == "Owner" ? null : Db.Accounts[0]);
-				if (rows != null) rows(db);
-			}, out me);
-			Until(() => SceneBuilder.Rooms().Count == 1);
-			GameObject.FindGameObjectWithTag("Temporary Button").GetComponent<Button>().onClick.Invoke();
-			CardLoaded(s);
-			return s;
+			return World.OnCard(out me, out lab, permission, rows);
 		}
 
 		/// <summary>Waits for the card's downloads and file list.</summary>
@@ -134,8 +125,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>The room's photos as the server holds them: the zip, and one row in the table.</summary>
-		void PhotoOnServer(Tables db)
+		static void PhotoOnServer(Tables db)
 		{
+			Room lab = db.Rooms[0];
 			string folder = Path.Combine(Files, "rooms", lab.ID.ToString(), "Photos");
 			Directory.CreateDirectory(folder);
 			using (ZipArchive zip = ZipFile.Open(Path.Combine(folder, "zipfile.zip"), ZipArchiveMode.Create))

@@ -58,9 +58,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>Starts with the account's saved login, so the app opens on its room list.</summary>
-		public static FirstScene LoggedIn(Action<Tables> rows, out Account me)
+		public static FirstScene LoggedIn(Action<Tables> rows, out Account me, Action<SceneBuilder> more = null)
 		{
-			FirstScene s = Start();
+			FirstScene s = Start(more);
 			me = User("ann@x.org");
 			rows(Db);
 			PlayerPrefs.SetString("accountKey", me.user);
@@ -70,11 +70,16 @@ namespace Game.Tests
 			return s;
 		}
 
-		/// <summary>Logged in as Ann, owner of the room Lab, whose card is open.</summary>
-		public static FirstScene OnCard(out Account me, out Room lab)
+		/// <summary>Logged in as Ann with the given permission on the room Lab (owned by Bob unless she is Owner), its card open and loaded.</summary>
+		public static FirstScene OnCard(out Account me, out Room lab, string permission = "Owner", Action<Tables> rows = null, Action<SceneBuilder> more = null)
 		{
 			Room room = null;
-			FirstScene s = LoggedIn(db => room = Room(db.Accounts[0], "Lab"), out me);
+			FirstScene s = LoggedIn(db =>
+			{
+				bool owner = permission == "Owner";
+				room = Room(owner ? db.Accounts[0] : User("bob@x.org", "Bob"), "Lab", level: permission, member: owner ? null : db.Accounts[0]);
+				if (rows != null) rows(db);
+			}, out me, more);
 			lab = room;
 			Until(() => SceneBuilder.Rooms().Count == 1);
 			GameObject.FindGameObjectWithTag("Temporary Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
