@@ -116,6 +116,8 @@ namespace Backend
 		{
 			context.Response.StatusCode = status;
 			context.Response.ContentType = type;
+			// No idle keep-alive connections stay behind for Stop to close under a request in flight.
+			context.Response.KeepAlive = false;
 			context.Response.ContentLength64 = body.Length;
 			context.Response.OutputStream.Write(body, 0, body.Length);
 			context.Response.Close();

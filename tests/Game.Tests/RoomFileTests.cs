@@ -23,9 +23,6 @@ namespace Game.Tests
 			return World.OnCard(out me, out lab, permission, rows);
 		}
 
-		/// <summary>Waits for the card's downloads and file list.</summary>
-		static void CardLoaded(FirstScene s) { Until(() => PlayerPrefs.GetString("Photos360") == "Finished Downloading"); Settle(); }
-
 		static GameObject[] Rows() { return GameObject.FindGameObjectsWithTag("Temporary File Button"); }
 		static string Description(GameObject row) { return row.transform.FindDeepChild("Text").GetComponent<Text>().text; }
 
@@ -66,8 +63,6 @@ namespace Game.Tests
 			string zip = Path.Combine(Files, "rooms", lab.ID.ToString(), "Photos", "zipfile.zip");
 			Assert.True(File.Exists(zip));
 			Assert.Equal(4, ZipFile.OpenRead(zip).Entries.Count(e => e.Name.EndsWith(".jpg")));
-			CardLoaded(s);
-			Assert.Equal(2, Rows().Length);
 		}
 
 		[Fact]

@@ -21,6 +21,7 @@ namespace Game.Tests
 
 		public static FirstScene Start(Action<SceneBuilder> more = null, Action<Tables> rows = null)
 		{
+			System.Threading.SpinWait.SpinUntil(() => EngineLoop.PendingRequests == 0, 5000);
 			if (server != null) server.Stop();
 			PhotonNetwork.Disconnect();
 			PhotonNetwork.CloudUnreachable = false;
