@@ -14,25 +14,18 @@ namespace Host
 				return 2;
 			}
 			FirstScene scene = FirstScene.Load(args.Length > 2 ? args[2] : "http://127.0.0.1:5080");
-			Settle();
+			SceneBuilder.Settle(60);
 			Print("Start");
 			scene.TypeEmail(args[0]);
-			Settle();
+			SceneBuilder.Settle(60);
 			Print("E-mail entered");
 			if (SceneBuilder.Visible(scene.Password))
 			{
 				scene.TypePassword(args[1]);
-				Settle();
+				SceneBuilder.Settle(60);
 				Print("Password entered");
 			}
 			return 0;
-		}
-
-		/// <summary>Runs frames until the server has answered and the windows have settled.</summary>
-		static void Settle()
-		{
-			int quiet = 0;
-			EngineLoop.RunUntil(() => (quiet = EngineLoop.PendingRequests > 0 ? 0 : quiet + 1) > 60, 20000);
 		}
 
 		static void Print(string step)

@@ -161,6 +161,13 @@ namespace Host
 			return GameObject.FindGameObjectsWithTag("Temporary Button").Select(b => b.transform.FindDeepChild("Room Name Text")).Where(t => t != null).Select(t => t.GetComponent<Text>().text).ToList();
 		}
 
+		/// <summary>Runs frames until no reply has been awaited for the given number of frames in a row.</summary>
+		public static void Settle(int frames)
+		{
+			int quiet = 0;
+			EngineLoop.RunUntil(() => (quiet = EngineLoop.PendingRequests > 0 ? 0 : quiet + 1) > frames, 20000);
+		}
+
 		public static T Child<T>(Component window, string field) where T : Component { return window.transform.Find(field).GetComponent<T>(); }
 	}
 }

@@ -105,12 +105,7 @@ namespace Game.Tests
 			Assert.True(EngineLoop.RunUntil(done, frames), "condition not reached; errors: " + string.Join("\n", EngineLoop.Errors) + "\nlog:\n" + Trace);
 		}
 
-		/// <summary>Runs frames until no reply has been awaited for the given number of frames in a row.</summary>
-		public static void Settle(int frames = 30)
-		{
-			int quiet = 0;
-			EngineLoop.RunUntil(() => (quiet = EngineLoop.PendingRequests > 0 ? 0 : quiet + 1) > frames, 20000);
-		}
+		public static void Settle(int frames = 30) { SceneBuilder.Settle(frames); }
 
 		public static bool Shown(Component window) { return SceneBuilder.Visible(window); }
 		public static T Part<T>(Component window, string field) where T : Component { return SceneBuilder.Child<T>(window, field); }
