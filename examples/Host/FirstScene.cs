@@ -1,4 +1,5 @@
 // The app's first scene: the login system and, under "LoginHolder", the login and room-list windows.
+using System.Linq;
 using Jallator.LoginSystem;
 using Jallator.UIWidgets;
 using UnityEngine;
@@ -91,13 +92,28 @@ namespace Host
 			if (more != null) more(b);
 			b.Wire();
 			scene.Password.passwordIncorrect.text = "The password is incorrect.";
-			// The room card's edit panel works on the card's own toggle and add-file button.
+			// The room card's edit panel works on the card's own toggle, add-file button, name, host and keywords, and starts with edits off.
 			scene.Edits.publicToggle = scene.Card.publicToggle.gameObject;
 			scene.Edits.addFileButton = scene.Card.addFileButton;
+			scene.Edits.roomNameLabel = SceneBuilder.Child<Text>(scene.Card, "roomNameText");
+			scene.Edits.hostedByText = SceneBuilder.Child<Text>(scene.Card, "hostNameText");
+			scene.Edits.keyWordsText = SceneBuilder.Child<Text>(scene.Card, "roomDescription");
+			b.AddTo<SetKeyWords>(scene.Edits.keyWordsInput.gameObject);
+			foreach (GameObject edit in new[] { scene.Edits.roomNameInput.gameObject, scene.Edits.deleteButton.gameObject, scene.Edits.baseRoom.gameObject, scene.Edits.keyWordsInput.gameObject, scene.Edits.BackButtonEdit }) edit.SetActive(false);
+			// The base rooms in the order RoomUpdates.TurnOnEdits numbers them, and the permission levels.
+			foreach (Dropdown rooms in new[] { scene.CreateRoom.baseRoom, scene.Edits.baseRoom }) Options(rooms, "Show Room", "The Mall", "Studio", "Ocean", "Green Field");
+			foreach (Component window in new Component[] { scene.Guests, scene.AddGuest, scene.AddPublicGuest, scene.UpdateGuest, scene.UpdateMember }) Options(SceneBuilder.Child<Dropdown>(window, "guestClass"), "Attendee - visits", "Editor - adds files");
+			Options(scene.AddMember.permissionDropDown, "Attendee - visits", "Editor - adds files");
 			SceneBuilder.Part(scene.Edits.warningOBJ.transform, "Warning Text");
 			scene.Edits.warningOBJ.SetActive(false);
-			b.Activate(scene.First);
+			// The first screen starts hidden: a failed login with the saved account shows it.
+			b.Activate();
 			return scene;
+		}
+
+		static void Options(Dropdown dropdown, params string[] texts)
+		{
+			dropdown.options = texts.Select(text => new Dropdown.OptionData(text)).ToList();
 		}
 
 		public void TypeEmail(string email)

@@ -1,4 +1,4 @@
-// The start: loads the first scene, types the e-mail and password given on the command line, and prints what the windows show.
+// The start: loads the first scene, types the e-mail and password if the command line gives them, and prints what the windows show.
 using System;
 using UnityEngine;
 
@@ -8,14 +8,16 @@ namespace Host
 	{
 		public static int Main(string[] args)
 		{
-			if (args.Length < 2)
+			if (args.Length > 3)
 			{
-				Console.WriteLine("usage: Host <e-mail> <password> [server address, default http://127.0.0.1:5080]");
+				Console.WriteLine("usage: Host [<e-mail> <password>] [server address, default http://127.0.0.1:5080]");
 				return 2;
 			}
-			FirstScene scene = FirstScene.Load(args.Length > 2 ? args[2] : "http://127.0.0.1:5080");
+			FirstScene scene = FirstScene.Load(args.Length % 2 == 1 ? args[args.Length - 1] : "http://127.0.0.1:5080");
 			SceneBuilder.Settle(60);
 			Print("Start");
+			// Without an e-mail and password, the start logs in with the ones an earlier start saved, if any.
+			if (args.Length < 2) return 0;
 			scene.TypeEmail(args[0]);
 			SceneBuilder.Settle(60);
 			Print("E-mail entered");

@@ -51,6 +51,7 @@ namespace Host
 			holder.gameObject.SetActive(false);
 			holder.SetParent(Root.transform, false);
 			var prefab = new GameObject(name);
+			prefab.AddComponent<RectTransform>();
 			prefab.transform.SetParent(holder, false);
 			prefab.AddComponent<Button>();
 			prefab.AddComponent<Image>();
@@ -107,6 +108,8 @@ namespace Host
 				return go;
 			}
 			if (type == typeof(RectTransform)) return Child(name, parent);
+			// The scene has one wait window: every hold-on window is its HoldOn.
+			if (name.StartsWith("holdonWindow")) type = typeof(Jallator.LoginSystem.UIPleaseWait);
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return null;
 			Component existing = type.Assembly == typeof(GameObject).Assembly ? null : built.FirstOrDefault(b => b.GetType() == type) ?? (Component)UnityEngine.Object.FindObjectOfType(type);
 			if (existing != null) return existing;

@@ -28,6 +28,12 @@ namespace ExitGames.Demos.DemoPunVoice
 			if (cam != null) camTrans = cam.transform;
 		}
 
+		/// <summary>Each physics step, the view's own player moves by the input axes.</summary>
+		protected virtual void FixedUpdate()
+		{
+			if (GetComponent<PhotonView>().isMine) Move(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
+		}
+
 		protected abstract void Move(float h, float v);
 	}
 
@@ -55,11 +61,18 @@ namespace ExitGames.Demos.DemoPunVoice
 		public GameObject prefab;
 		public GameObject o;
 
+		/// <summary>A scene loaded into a room already joined spawns at once.</summary>
+		void Start()
+		{
+			if (o == null && PhotonNetwork.connectionStateDetailed == ClientState.Joined) OnJoinedRoom();
+		}
+
 		void OnJoinedRoom()
 		{
 			if (prefab == null) return;
+			// The avatar is the local player's before it wakes.
+			foreach (PhotonView view in prefab.GetComponentsInChildren<PhotonView>(true)) view.ownerId = PhotonNetwork.LocalPlayerID;
 			o = Instantiate(prefab);
-			foreach (PhotonView view in o.GetComponentsInChildren<PhotonView>()) view.ownerId = PhotonNetwork.LocalPlayerID;
 		}
 	}
 }

@@ -15,9 +15,9 @@ public class PhotonVoiceRecorder : MonoBehaviour
 
 public class PhotonVoiceSpeaker : MonoBehaviour
 {
-	/// <summary>Plays while the avatar's own recorder transmits (the voice loops back in-process).</summary>
+	/// <summary>Plays while the avatar's recorder has Transmit on (the voice loops back in-process), on every copy of the avatar.</summary>
 	public bool IsPlaying
 	{
-		get { var recorder = GetComponent<PhotonVoiceRecorder>(); return isActiveAndEnabled && recorder != null && recorder.IsTransmitting; }
+		get { var recorder = GetComponent<PhotonVoiceRecorder>(); return isActiveAndEnabled && recorder != null && recorder.Transmit; }
 	}
 }

@@ -3,7 +3,7 @@ using System.Text;
 
 namespace ExifLib
 {
-	public enum ExifOrientation { Undefined, TopLeft, TopRight, BottomRight, BottomLeft, LeftTop, RightTop, RightBottom, LeftBottom }
+	public enum ExifOrientation { TopLeft = 1, BottomRight = 3, TopRight = 6, BottomLeft = 8, Undefined = 9 }
 
 	public class JpegInfo
 	{

@@ -138,9 +138,10 @@ namespace UnityEngine
 				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(typeof(T)) != null) return t.gameObject.GetComponent<T>();
 			return default(T);
 		}
-		public T[] GetComponentsInChildren<T>()
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
-			return transform.Tree().Where(t => t.gameObject.activeInHierarchy)
+			return transform.Tree().Where(t => includeInactive || t.gameObject.activeInHierarchy)
 				.SelectMany(t => t.gameObject.components).Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
 		}
 
@@ -190,13 +191,13 @@ namespace UnityEngine
 		{
 			Object found;
 			if (value is Object o) return map.TryGetValue(o, out found) ? found : o;
-			if (value is Array a && typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))
+			if (value is Array a && a.Rank == 1)
 			{
 				Array copy = (Array)a.Clone();
 				for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
 				return copy;
 			}
-			if (value is IList list && value.GetType().IsGenericType && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
+			if (value is IList list && value.GetType().IsGenericType)
 			{
 				IList copy = (IList)Activator.CreateInstance(value.GetType());
 				foreach (object item in list) copy.Add(Remap(item, map));

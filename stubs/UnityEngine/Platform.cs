@@ -1,8 +1,10 @@
 // Stands in for Unity's Application, Screen, Time, Debug, PlayerPrefs, Input, audio, physics, Android bridge and attributes.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -54,14 +56,44 @@ namespace UnityEngine
 
 	public static class PlayerPrefs
 	{
-		internal static readonly Dictionary<string, object> values = new Dictionary<string, object>();
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static string GetString(string key) { object v; return values.TryGetValue(key, out v) && v is string ? (string)v : ""; }
-		public static int GetInt(string key) { object v; return values.TryGetValue(key, out v) && v is int ? (int)v : 0; }
-		public static float GetFloat(string key) { object v; return values.TryGetValue(key, out v) && v is float ? (float)v : 0f; }
-		public static void SetString(string key, string value) { values[key] = value; }
-		public static void SetInt(string key, int value) { values[key] = value; }
-		public static void SetFloat(string key, float value) { values[key] = value; }
+		static Dictionary<string, object> values;
+		/// <summary>The file that keeps the values between starts, read on first use and written on each change.</summary>
+		static string Stored { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+		public static bool HasKey(string key) { return Values.ContainsKey(key); }
+		public static string GetString(string key) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : ""; }
+		public static int GetInt(string key) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : 0; }
+		public static float GetFloat(string key) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : 0f; }
+		public static void SetString(string key, string value) { Set(key, value); }
+		public static void SetInt(string key, int value) { Set(key, value); }
+		public static void SetFloat(string key, float value) { Set(key, value); }
+
+		static Dictionary<string, object> Values
+		{
+			get
+			{
+				if (values != null) return values;
+				values = new Dictionary<string, object>();
+				if (!File.Exists(Stored)) return values;
+				foreach (string[] v in JsonSerializer.Deserialize<string[][]>(File.ReadAllText(Stored)))
+					values[v[0]] = v[1] == "i" ? int.Parse(v[2], CultureInfo.InvariantCulture) : v[1] == "f" ? float.Parse(v[2], CultureInfo.InvariantCulture) : (object)v[2];
+				return values;
+			}
+		}
+
+		static void Set(string key, object value)
+		{
+			object old;
+			if (Values.TryGetValue(key, out old) && Equals(old, value)) return;
+			values[key] = value;
+			File.WriteAllText(Stored, JsonSerializer.Serialize(values.Select(p => new[] { p.Key, p.Value is int ? "i" : p.Value is float ? "f" : "s", Convert.ToString(p.Value, CultureInfo.InvariantCulture) })));
+		}
+
+		/// <summary>Starts from no values: forgets them and deletes their file.</summary>
+		internal static void Clear()
+		{
+			values = null;
+			File.Delete(Stored);
+		}
 	}
 
 	public static class Input

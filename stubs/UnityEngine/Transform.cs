@@ -46,6 +46,8 @@ namespace UnityEngine
 		{
 			Vector3 p = position, s = lossyScale;
 			Quaternion r = rotation;
+			// A root stays in the scene it was in, DontDestroyOnLoad's among them.
+			if (parent == null && parentValue != null) gameObject.keepOnLoad = Root().gameObject.keepOnLoad;
 			if (parentValue != null) parentValue.children.Remove(this);
 			parentValue = parent;
 			if (parent != null) parent.children.Add(this);

@@ -105,10 +105,21 @@ namespace UnityEngine.UI
 	public class Dropdown : Selectable
 	{
 		public class DropdownEvent : UnityEvent<int> { }
+		public class OptionData
+		{
+			public OptionData(string text) { this.text = text; }
+			public string text { get; set; }
+		}
+
 		int selected;
 		Text caption;
+		List<OptionData> optionList = new List<OptionData>();
 		public DropdownEvent onValueChanged { get; } = new DropdownEvent();
-		public int value { get { return selected; } set { if (selected == value) return; selected = value; onValueChanged.Invoke(value); } }
+		public int value { get { return selected; } set { if (selected == value) return; selected = value; RefreshShownValue(); onValueChanged.Invoke(value); } }
+		public List<OptionData> options { get { return optionList; } set { optionList = value; RefreshShownValue(); } }
+
+		/// <summary>The caption shows the chosen option's text.</summary>
+		public void RefreshShownValue() { captionText.text = selected < optionList.Count ? optionList[selected].text : ""; }
 
 		public Text captionText
 		{

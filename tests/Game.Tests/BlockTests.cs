@@ -32,6 +32,7 @@ namespace Game.Tests
 				report = b.Add<UIReport>("Report");
 			});
 			met.myLambdaBlockGuests.panelPrefab = visitors.myLambdaBlockGuests.panelPrefab = anyone.myLambdaBlockGuests.panelPrefab = panel;
+			report.offenseType.options = new System.Collections.Generic.List<Dropdown.OptionData> { new Dropdown.OptionData("Spam"), new Dropdown.OptionData("Harassment") };
 			me = User("ann@x.org");
 			bob = User("bob@x.org", "Bob");
 			carl = User("carl@x.org", "Carl");
@@ -81,7 +82,10 @@ namespace Game.Tests
 			met.myLambdaBlockGuests.daysBack.value = 2;
 			met.Show();
 			Settle();
+			met.Show();
+			Settle();
 			Assert.Equal(new[] { "Bob", "Carl" }, Panels(met.myLambdaBlockGuests.scrollSubPanel).Select(p => Text(p, "PlayerNameText")).OrderBy(n => n));
+			Assert.All(Panels(met.myLambdaBlockGuests.scrollSubPanel), p => Assert.Equal(Text(p, "PlayerNameText"), p.thisPanelActivity.Single().NickNameThen));
 			BlockPanelData fresh = Panels(met.myLambdaBlockGuests.scrollSubPanel).Single(p => Text(p, "PlayerNameText") == "Carl");
 			Assert.Equal(new[] { me.id, carl.id, 1, 1, 1 }, new[] { fresh.theRelationship.Player1, fresh.theRelationship.Player2, fresh.theRelationship.BlockOnGreet, fresh.theRelationship.BlockFromHostedRooms, fresh.theRelationship.BlockFromOwnedRooms });
 		}
@@ -126,21 +130,36 @@ namespace Game.Tests
 			Assert.Equal("Member to report: Bob", report.offensiveMember.text);
 			Assert.Equal("", report.description.text);
 			report.description.text = "shouted";
-			report.offenseType.captionText.text = "Harassment";
+			report.offenseType.value = 1;
 			report.SubmitReport();
 			Until(() => Db.Reports.Count == 1);
 			Assert.Equal(new[] { "Harassment", "shouted", "Hall" }, new[] { Db.Reports[0].Offense, Db.Reports[0].Description, Db.Reports[0].LastRoom });
 			Assert.Equal(bob.id, Db.Reports[0].ReportedID);
+			report.Show();
+			report.description.text = "again";
+			report.SubmitReport();
+			Until(() => Db.Reports.Count == 2);
+			Assert.Equal("Spam", Db.Reports[1].Offense);
 		}
 	
-		/// <summary>An avatar as the room's network spawns it: name tag canvas, voice, body and collider.</summary>
-		static SyncText Avatar(string name, int owner, int view)
+		GameObject avatar;
+
+		/// <summary>An avatar as the room's network spawns it from its prefab: name tag canvas, voice, body and collider.</summary>
+		SyncText Avatar(string name, int owner, int view)
 		{
-			var go = new GameObject(name) { tag = "Player" };
+			if (avatar == null) avatar = Prefab();
+			GameObject go = UnityEngine.Object.Instantiate(avatar);
+			go.name = name;
+			go.GetComponent<PhotonView>().ownerId = owner;
+			go.GetComponent<PhotonView>().viewID = view;
+			return go.GetComponent<SyncText>();
+		}
+
+		static GameObject Prefab()
+		{
+			var go = new GameObject("Avatar") { tag = "Player" };
 			go.SetActive(false);
-			var photonView = go.AddComponent<PhotonView>();
-			photonView.ownerId = owner;
-			photonView.viewID = view;
+			go.AddComponent<PhotonView>();
 			go.AddComponent<AudioSource>();
 			go.AddComponent<PhotonVoiceRecorder>();
 			go.AddComponent<PhotonVoiceSpeaker>();
@@ -152,7 +171,7 @@ namespace Game.Tests
 			SyncText sync = go.AddComponent<SyncText>();
 			sync.nameTag = tag.AddComponent<Text>();
 			sync.thisPlayer = go;
-			return sync;
+			return go;
 		}
 
 		[Fact]

@@ -44,7 +44,7 @@ namespace Game.Tests
 		public void APhotoFrameLoadsItsPhotoAndSyncsItsValues()
 		{
 			InRoom();
-			Served("Photos", "desk.jpg", Media.WithOrientation(Media.Jpg(14, 7), 2));
+			Served("Photos", "desk.jpg", Media.WithOrientation(Media.Jpg(14, 7), 6));
 			var owner = Content<CubePictureSettings>(1, 30, c => { c.mySourceFile = "desk.jpg"; c.fileID = 5; c.FileDescription = "my desk"; c.PositionX = 2.5f; });
 			var seen = Content<CubePictureSettings>(2, 30);
 			Until(() => Shown(seen) != null && Shown(owner) != null);

@@ -91,6 +91,7 @@ namespace Game.Tests
 			Assert.Equal("Bob", Label(row, "ContactName"));
 			Assert.Equal("Attendee", Label(row, "Permission"));
 			Assert.Single(Object.FindObjectsOfType<ButtonGroupContact>());
+			Assert.Empty(EngineLoop.Errors);
 			row.GetComponent<Button>().onClick.Invoke();
 			Assert.Equal(bob.id, PlayerPrefs.GetInt("groupContactMemerID"));
 			Assert.Equal("Bob", PlayerPrefs.GetString("groupContactMemberNickName"));
@@ -134,7 +135,7 @@ namespace Game.Tests
 			if (typed == "Bob") Db.GroupContacts.RemoveAll(c => c.MemberID == bob.id);
 			s.AddMember.Show();
 			s.AddMember.emailOrNickNameInput.text = typed;
-			s.AddMember.permissionDropDown.captionText.text = "Editor - adds files";
+			s.AddMember.permissionDropDown.value = 1;
 			s.AddMember.InsertContact();
 			Until(() => Shown(s.GroupEdit) && !Shown(s.AddMember));
 			Account member = Db.Accounts.Single(a => a.user == typed || a.nickname == typed);
@@ -155,9 +156,15 @@ namespace Game.Tests
 			s.GroupEdit.updateMember();
 			Assert.True(Shown(s.UpdateMember));
 			Assert.Equal("Bob", s.UpdateMember.emailToAdd.text);
-			Part<Dropdown>(s.UpdateMember, "guestClass").captionText.text = "Editor";
+			Part<Dropdown>(s.UpdateMember, "guestClass").value = 1;
 			s.UpdateMember.updateGuest();
 			Until(() => Shown(s.GroupEdit) && Db.GroupContacts.Single(c => c.MemberID == bob.id).Permission == "Editor");
+			Settle();
+			Rows(s.GroupEdit.mainPanel).First(r => Label(r, "ContactName") == "Bob").GetComponent<Button>().onClick.Invoke();
+			s.GroupEdit.updateMember();
+			s.UpdateMember.updateGuest();
+			Until(() => Shown(s.GroupEdit) && !Shown(s.UpdateMember));
+			Assert.Equal("Editor", Db.GroupContacts.Single(c => c.MemberID == bob.id).Permission);
 			Settle();
 			Rows(s.GroupEdit.mainPanel).First(r => Label(r, "ContactName") == "Bob").GetComponent<Button>().onClick.Invoke();
 			s.GroupEdit.DeleteGroupContact();

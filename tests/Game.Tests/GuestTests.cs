@@ -14,11 +14,11 @@ namespace Game.Tests
 		Account me, bob;
 		Room lab;
 
-		FirstScene OnGuestList()
+		FirstScene OnGuestList(string bobLevel = "Attendee")
 		{
 			FirstScene s = OnCard(out me, out lab);
 			bob = User("bob@x.org", "Bob");
-			Db.Permissions.Add(new Permission { ID = Db.NextID(), RoomID = lab.ID, AccountID = bob.id, Level = "Attendee" });
+			Db.Permissions.Add(new Permission { ID = Db.NextID(), RoomID = lab.ID, AccountID = bob.id, Level = bobLevel });
 			var team = new Group { GroupID = Db.NextID(), GroupName = "Team", OwnerID = me.id };
 			Db.Groups.Add(team);
 			Db.RoomGroups.Add(new RoomGroup { RoomID = lab.ID, GroupID = team.GroupID });
@@ -63,15 +63,19 @@ namespace Game.Tests
 		[Fact]
 		public void AGuestsPermissionIsChanged()
 		{
-			FirstScene s = OnGuestList();
+			FirstScene s = OnGuestList("Editor");
 			Contact("Bob").GetComponent<Button>().onClick.Invoke();
 			s.Guests.EditGuestOrRoom();
 			Assert.True(Shown(s.UpdateGuest));
-			Dropdown level = Part<Dropdown>(s.UpdateGuest, "guestClass");
-			Assert.Equal(0, level.value);
-			level.captionText.text = "Editor - adds files";
 			Click(s.UpdateGuest, "okButton");
-			Until(() => Shown(s.Guests) && Db.Permissions.Single(p => p.AccountID == bob.id).Level == "Editor");
+			Until(() => Shown(s.Guests) && !Shown(s.UpdateGuest));
+			Settle();
+			Assert.Equal("Editor", Db.Permissions.Single(p => p.AccountID == bob.id).Level);
+			Contact("Bob").GetComponent<Button>().onClick.Invoke();
+			s.Guests.EditGuestOrRoom();
+			Part<Dropdown>(s.UpdateGuest, "guestClass").value = 0;
+			Click(s.UpdateGuest, "okButton");
+			Until(() => Shown(s.Guests) && Db.Permissions.Single(p => p.AccountID == bob.id).Level == "Attendee");
 		}
 
 		[Fact]
@@ -88,15 +92,15 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData("carl@x.org", "Editor - adds files", "Editor")]
-		[InlineData("Bob", "Attendee - visits", "Attendee")]
-		public void AGuestIsInvitedByEmailOrNickname(string typed, string caption, string level)
+		[InlineData("carl@x.org", 1, "Editor")]
+		[InlineData("Bob", 0, "Attendee")]
+		public void AGuestIsInvitedByEmailOrNickname(string typed, int choice, string level)
 		{
 			FirstScene s = OnGuestList();
 			if (typed == "Bob") Db.Permissions.RemoveAll(p => p.AccountID == bob.id);
 			s.AddGuest.Show();
 			Part<InputField>(s.AddGuest, "emailToAdd").text = typed;
-			Part<Dropdown>(s.AddGuest, "guestClass").captionText.text = caption;
+			Part<Dropdown>(s.AddGuest, "guestClass").value = choice;
 			Click(s.AddGuest, "okButton");
 			Until(() => Shown(s.Guests) && !Shown(s.AddGuest));
 			Account guest = Db.Accounts.Single(a => a.user == typed || a.nickname == typed);
@@ -121,7 +125,7 @@ namespace Game.Tests
 		{
 			FirstScene s = OnGuestList();
 			s.Guests.emailToAdd.text = "eve@x.org";
-			Part<Dropdown>(s.Guests, "guestClass").captionText.text = "Editor - adds files";
+			Part<Dropdown>(s.Guests, "guestClass").value = 1;
 			s.Guests.inviteGuest();
 			Assert.Equal("Editor", Label(Contact("eve@x.org"), "Permission"));
 			Assert.Equal("", s.Guests.emailToAdd.text);

@@ -22,6 +22,15 @@ namespace Game.Tests
 		/// <summary>In the room with my avatar: view, body, animator, controller, pickup, name tag; a VR viewer and the point-of-view switch in the scene.</summary>
 		ThirdPersonController Avatar(int owner = 1)
 		{
+			GameObject go = Body(owner);
+			go.SetActive(true);
+			EngineLoop.Step();
+			return go.GetComponent<ThirdPersonController>();
+		}
+
+		/// <summary>The avatar, not yet woken, and the scene's VR viewer and point-of-view switch.</summary>
+		GameObject Body(int owner)
+		{
 			new GameObject("GvrViewer").AddComponent<GvrViewer>();
 			pov = new GameObject("POV").AddComponent<ChangePOV>();
 			var go = new GameObject("Avatar") { tag = "Player" };
@@ -35,11 +44,8 @@ namespace Game.Tests
 			camera.transform.SetParent(go.transform, false);
 			third = camera.AddComponent<Camera>();
 			go.AddComponent<Pickup>().thirdPersonCamera = third;
-			var controller = go.AddComponent<ThirdPersonController>();
-			controller.myTransmitter = recorder;
-			go.SetActive(true);
-			EngineLoop.Step();
-			return controller;
+			go.AddComponent<ThirdPersonController>().myTransmitter = recorder;
+			return go;
 		}
 
 		FirstScene InRoom()
@@ -105,13 +111,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheHandButtonShowsTheStateAndDropsOnSecondPress()
+		public void InAHostedRoomMyAvatarTalksAndTheHandButtonPicksUpAndDrops()
 		{
-			InRoom();
-			ThirdPersonController avatar = Avatar();
-			var hand = ContentTests.Content<TurnOnPickup>(1, 41);
-			hand.myInstantiator = new GameObject("Spawner").AddComponent<CharacterInstantiation>();
-			hand.myInstantiator.o = avatar.gameObject;
+			FirstScene s = OnCard(out me, out lab);
+			Click(s.Card, "startHostingPrivateButton");
+			Until(() => EngineLoop.ActiveScene == "Studio" && PhotonNetwork.connectionStateDetailed == ClientState.Joined);
+			// The base room's scene: the spawner with its avatar prefab, which carries a talk label and bubble, and the hand button.
+			var prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			GameObject prefab = Body(0);
+			prefab.transform.SetParent(prefabs.transform);
+			prefab.AddComponent<Canvas>();
+			var labels = new SceneBuilder("Labels");
+			foreach (MonoBehaviour voice in new MonoBehaviour[] { labels.AddTo<SpeechBubble>(prefab), labels.AddTo<Highlighter>(prefab) })
+			{
+				EngineLoop.SetField(voice, "thisView", prefab.GetComponent<PhotonView>());
+				EngineLoop.SetField(voice, "recorder", prefab.GetComponent<PhotonVoiceRecorder>());
+			}
+			labels.Wire();
+			prefab.SetActive(true);
+			var spawner = new GameObject("Spawner").AddComponent<CharacterInstantiation>();
+			spawner.prefab = prefab;
+			var hand = ContentTests.Content<TurnOnPickup>(1, 41, h => h.myInstantiator = spawner);
+			Until(() => spawner.o != null);
+			ThirdPersonController avatar = spawner.o.GetComponent<ThirdPersonController>();
+			EngineLoop.Keys.Add(KeyCode.LeftShift);
+			EngineLoop.Step();
+			EngineLoop.Step();
+			EngineLoop.Keys.Clear();
+			Assert.True(avatar.GetComponent<SpeechBubble>().speechBubble.activeSelf);
 			hand.SwitchPickup();
 			Assert.Equal(Color.red, hand.handImage.color);
 			Assert.True(hand.textWantPickUp.activeSelf);

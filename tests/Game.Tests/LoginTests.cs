@@ -22,13 +22,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SavedLoginGoesStraightToTheRoomList()
+		public void ALoginSavedByAnEarlierStartGoesStraightToTheRoomList()
 		{
 			FirstScene s = Start();
 			Account ann = User("ann@x.org");
 			Room(ann, "Lab");
-			PlayerPrefs.SetString("accountKey", ann.user);
-			PlayerPrefs.SetString("password", "pw");
+			Settle();
+			s.TypeEmail(ann.user);
+			Until(() => Shown(s.Password));
+			s.TypePassword("pw");
+			Until(() => SceneBuilder.Rooms().Contains("Lab"));
+			s = Restart();
 			Until(() => SceneBuilder.Rooms().Contains("Lab"));
 			Assert.True(Shown(s.ChooseRoom));
 			Assert.Equal(ann.id, PlayerPrefs.GetInt("accountID"));

@@ -77,7 +77,7 @@ namespace Game.Tests
 		{
 			OrthographicController avatar = Avatar<OrthographicController>();
 			avatar.transform.position = new Vector3(4, 0, 0);
-			typeof(OrthographicController).GetMethod("Move", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(avatar, new object[] { 0f, 0f });
+			EngineLoop.Step();
 			Assert.Equal(new Vector3(0.4f, 10, -10).ToString(), Camera.main.transform.position.ToString());
 		}
 
@@ -179,8 +179,26 @@ namespace Game.Tests
 			recorder.Transmit = true;
 			EngineLoop.Step();
 			Assert.True(mine.speechBubble.activeSelf);
-			var theirs = Voice<SpeechBubble>(2);
-			Assert.False(theirs.speechBubble.activeSelf);
+			// Another player's avatar: its talk label and bubble share one recorder and speaker.
+			PhotonVoiceRecorder voice = null;
+			var theirs = Voice<SpeechBubble>(2, bubble =>
+			{
+				var label = new Host.SceneBuilder("Label");
+				Highlighter highlighter = label.AddTo<Highlighter>(bubble.gameObject);
+				voice = bubble.gameObject.AddComponent<PhotonVoiceRecorder>();
+				var speaker = bubble.gameObject.AddComponent<PhotonVoiceSpeaker>();
+				foreach (MonoBehaviour part in new MonoBehaviour[] { bubble, highlighter })
+				{
+					EngineLoop.SetField(part, "recorder", voice);
+					EngineLoop.SetField(part, "speaker", speaker);
+				}
+				EngineLoop.SetField(highlighter, "thisView", bubble.GetComponent<PhotonView>());
+				label.Wire();
+			});
+			Assert.False(theirs.speechBubble.activeSelf || voice.enabled);
+			voice.Transmit = true;
+			EngineLoop.Step();
+			Assert.True(theirs.speechBubble.activeSelf);
 		}
 
 		[Fact]

@@ -18,7 +18,7 @@ namespace Game.Tests
 		/// <summary>Logged in with the room Lab (given permission) open on its card.</summary>
 		FirstScene OnCard(string permission = "Owner")
 		{
-			FirstScene s = World.OnCard(out me, out lab, permission);
+			FirstScene s = World.OnCard(out me, out lab, permission, db => db.Rooms[0].Keywords = "weekly");
 			Assert.True(Shown(s.Card) && !Shown(s.ChooseRoom));
 			return s;
 		}
@@ -37,11 +37,10 @@ namespace Game.Tests
 			Assert.True(Shown(s.CreateRoom) && !Shown(s.ChooseRoom));
 			Fill(s.CreateRoom, "Studio A", "for rehearsals");
 			Part<Toggle>(s.CreateRoom, "isPublic").isOn = true;
-			s.CreateRoom.baseRoom.captionText.text = "Ocean";
 			Click(s.CreateRoom, "register");
 			Until(() => Shown(s.Card));
 			Room made = Db.Rooms.Single();
-			Assert.Equal(new object[] { "Studio A", "for rehearsals", "Ocean", true }, new object[] { made.RoomName, made.Keywords, made.BaseRoom, made.isPublic });
+			Assert.Equal(new object[] { "Studio A", "for rehearsals", "Show Room", true }, new object[] { made.RoomName, made.Keywords, made.BaseRoom, made.isPublic });
 			Assert.Equal(made.ID, PlayerPrefs.GetInt("roomID"));
 			Assert.Equal(me.id + "." + made.ID + ".Studio A", PlayerPrefs.GetString("roomIDToJoin"));
 			Assert.Equal("Studio A", Part<Text>(s.Card, "roomNameText").text);
@@ -82,6 +81,7 @@ namespace Game.Tests
 		public void EditModeSwapsLabelsForInputsAndBack()
 		{
 			FirstScene s = OnCard();
+			Assert.False(s.Edits.roomNameInput.gameObject.activeSelf || s.Edits.deleteButton.gameObject.activeSelf || s.Edits.keyWordsInput.gameObject.activeSelf);
 			s.Card.LoginEditRoom();
 			Assert.Equal("ME 3\nEdit Room: Lab", Part<Text>(s.EditMenu, "title").text);
 			Assert.False(Shown(s.Card));
@@ -89,10 +89,11 @@ namespace Game.Tests
 			s.Edits.EditMode();
 			Assert.True(s.Edits.roomNameInput.gameObject.activeSelf && s.Edits.deleteButton.gameObject.activeSelf);
 			Assert.Equal(2, s.Edits.baseRoom.value);
-			Assert.False(s.Card.addFileButton.activeSelf);
+			Assert.Equal("weekly", s.Edits.keyWordsInput.text);
+			Assert.False(s.Card.addFileButton.activeSelf || Part<Text>(s.Card, "roomNameText").gameObject.activeSelf || Part<Text>(s.Card, "hostNameText").gameObject.activeSelf);
 			s.Edits.EditMode();
 			Assert.False(s.Edits.roomNameInput.gameObject.activeSelf);
-			Assert.True(s.Edits.roomNameLabel.gameObject.activeSelf && Shown(s.Card));
+			Assert.True(Part<Text>(s.Card, "roomNameText").gameObject.activeSelf && Part<Text>(s.Card, "roomDescription").gameObject.activeSelf && Shown(s.Card));
 		}
 
 		[Fact]
@@ -101,7 +102,7 @@ namespace Game.Tests
 			FirstScene s = OnCard();
 			s.Edits.roomNameInput.text = "Lab 2";
 			s.Edits.UpdateRoomName();
-			s.Edits.baseRoom.captionText.text = "Green Field";
+			s.Edits.baseRoom.value = 4;
 			s.Edits.UpdateBaseRoom();
 			s.Edits.keyWordsInput.text = "monthly";
 			s.Edits.UpdateKeywords();

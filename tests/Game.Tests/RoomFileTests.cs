@@ -69,7 +69,7 @@ namespace Game.Tests
 		public void APickedPhotoIsTurnedByItsExifAndRegistered()
 		{
 			FirstScene s = OnCard();
-			string photo = Media.Write(Input, "tall.jpg", Media.WithOrientation(Media.Jpg(60, 20), 2));
+			string photo = Media.Write(Input, "tall.jpg", Media.WithOrientation(Media.Jpg(60, 20), 6));
 			Pick(s, photo, 0);
 			Until(() => Db.Files.Count == 1);
 			Assert.Equal(new object[] { "tall.jpg", "tall.jpg", "rooms/" + lab.ID + "/Photos/" }, new object[] { Db.Files[0].Filename, Db.Files[0].ThumbnailFilename, Db.Files[0].Filepath });

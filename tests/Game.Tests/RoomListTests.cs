@@ -109,17 +109,34 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ReturningFromARoomSceneShowsTheListAgain()
+		public void ReturningFromAHostedRoomShowsTheListAgainAndItsCardsStillOpen()
 		{
 			Account me;
 			FirstScene s = LoggedIn(db => Room(Db.Accounts[0], "Lab"), out me);
-			s.ChooseRoom.Close();
-			EngineLoop.LoadScene("Studio");
-			var camera = new GameObject("Room Camera").AddComponent<Camera>();
+			void OpenCard()
+			{
+				Until(() => SceneBuilder.Rooms().Contains("Lab"));
+				Button("Lab").GetComponent<Button>().onClick.Invoke();
+				Until(() => PlayerPrefs.GetString("Photos360") == "Finished Downloading");
+				Settle();
+			}
+			OpenCard();
+			s.ChooseRoom.Show();
+			Button("Lab").GetComponent<Button>().onClick.Invoke();
+			Click(s.Card, "startHostingPrivateButton");
+			for (int i = 0; i < 20; i++) EngineLoop.Step();
+			Until(() => EngineLoop.ActiveScene == "Studio" && PhotonNetwork.connectionStateDetailed == ClientState.Joined);
+			Settle();
 			EngineLoop.LoadScene("Menu");
 			new GameObject("Setup").AddComponent<SetupMainMenu>();
 			Until(() => Shown(s.ChooseRoom) && SceneBuilder.Rooms().Contains("Lab"));
+			Settle();
+			Assert.False(Shown(s.Wait));
 			Assert.Equal("false", PlayerPrefs.GetString("joining"));
+			OpenCard();
+			Assert.True(Shown(s.Card));
+			Assert.Same(s.Card.ParentPanel, s.Card.addFileButton.transform.parent);
+			Assert.Empty(EngineLoop.Errors);
 		}
 
 		[Fact]

@@ -18,6 +18,7 @@ namespace Game.Tests
 		public static Tables Db { get { return server.Db; } }
 		public static string Files;
 		public static StringWriter Trace;
+		static string address;
 
 		public static FirstScene Start(Action<SceneBuilder> more = null, Action<Tables> rows = null)
 		{
@@ -39,7 +40,19 @@ namespace Game.Tests
 			server.Start();
 			if (rows != null) rows(server.Db);
 			EngineLoop.Log = Trace = new StringWriter();
-			return FirstScene.Load("http://127.0.0.1:" + port, more);
+			return FirstScene.Load(address = "http://127.0.0.1:" + port, more);
+		}
+
+		/// <summary>Starts the app again as a new process would: the same backend, and only what PlayerPrefs saved to their file.</summary>
+		public static FirstScene Restart()
+		{
+			System.Threading.SpinWait.SpinUntil(() => EngineLoop.PendingRequests == 0, 5000);
+			string prefs = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+			byte[] saved = File.ReadAllBytes(prefs);
+			PhotonNetwork.Disconnect();
+			EngineLoop.Reset();
+			File.WriteAllBytes(prefs, saved);
+			return FirstScene.Load(address);
 		}
 
 		public static Account User(string email, string nickname = "Ann", string state = "verified", string password = "pw")
