@@ -14,11 +14,22 @@ namespace Game.Tests
 		Account me;
 		Room lab;
 
-		void InRoom()
+		FirstScene InRoom()
 		{
-			OnCard(out me, out lab);
+			FirstScene s = OnCard(out me, out lab);
 			JoinRoom();
+			return s;
 		}
+
+		/// <summary>The owner picks the file on the room card; the room then loads on another device, whose local cache is empty.</summary>
+		void Picked(FirstScene s, string path, int fileType)
+		{
+			RoomFileTests.Pick(s, path, fileType);
+			Until(() => Db.Files.Count > 0);
+			Directory.Delete(LoginSystem.Settings.propsLocal + lab.ID, true);
+		}
+
+		string Input(string name, byte[] data) { return Media.Write(Files + "-input", name, data); }
 
 		/// <summary>A content object with view and renderer; set fills the fields the spawner gives it.</summary>
 		public static T Content<T>(int owner, int view, System.Action<T> set = null, params string[] parts) where T : Component
@@ -66,18 +77,16 @@ namespace Game.Tests
 		[Fact]
 		public void ASphereShowsIts360Photo()
 		{
-			InRoom();
-			Served("Photos360", "pano.jpg", Media.Jpg(16, 8));
+			Picked(InRoom(), Input("pano.jpg", Media.Jpg(16, 8)), 1);
 			var sphere = Content<SpherePictureSettings>(1, 32, c => c.mySourceFile = "pano.jpg");
 			Until(() => Shown(sphere) != null);
-			Assert.Equal(16, Shown(sphere).width);
+			Assert.Equal(2 * Shown(sphere).height, Shown(sphere).width);
 		}
 
 		[Fact]
 		public void APdfPanelRendersItsPageOnBothSides()
 		{
-			InRoom();
-			Served("PDFs", "deck.pdf", Media.Pdf(2));
+			Picked(InRoom(), Input("deck.pdf", Media.Pdf(2)), 2);
 			var panel = Content<PDFStartScript>(1, 33, c => { c.mySourceFile = "deck.pdf"; c.PageNumber = 2; }, "RearQuadPDF");
 			Until(() => Shown(panel) != null);
 			Assert.Same(Shown(panel), panel.transform.Find("RearQuadPDF").GetComponent<Renderer>().material.mainTexture);
@@ -87,8 +96,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnObjModelIsFetchedBuiltAndSized()
 		{
-			InRoom();
-			Media.Obj(Path.Combine(Files, "rooms", lab.ID.ToString(), "OBJs", "model"));
+			Picked(InRoom(), Media.Obj(Path.Combine(Files + "-input", "model")), 3);
 			var model = Content<OBJPlayerSettings>(1, 34, c => c.mySourceFile = "model.obj");
 			Until(() => model.gameObject.GetComponentsInChildren<MeshFilter>().Length == 1);
 			Assert.True(File.Exists(LoginSystem.Settings.propsLocal + lab.ID + "/OBJs/model/model.mtl"));

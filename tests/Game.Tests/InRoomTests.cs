@@ -232,19 +232,18 @@ namespace Game.Tests
 			panel.ShowPanel();
 			Assert.Equal(s.Login.settings.noPlayersInRoom.text, Part<Text>(s.Box, "message").text);
 			Assert.False(panel.findPlayersPanel.activeSelf);
-			ContentTests.Content<PhotonView>(2, 45);
+			ThirdPersonController friend = Avatar(2);
+			friend.transform.position = new Vector3(5, 0, 5);
 			panel.ShowPanel();
 			Assert.True(panel.findPlayersPanel.activeSelf);
 			Assert.Equal("Lab", panel.instructions.text);
-			var pair = new GameObject("Pair").AddComponent<myPlayerObject>();
-			pair.myPlayerGameObject = new GameObject("Me");
-			pair.myFiendGameObject = new GameObject("Friend");
-			pair.myFiendGameObject.transform.position = new Vector3(5, 0, 5);
+			ThirdPersonController mine = Avatar();
 			var go = new GameObject("Go").AddComponent<MoveToFriend>();
-			go.theTwo = pair;
+			go.theTwo = new GameObject("Pair").AddComponent<myPlayerObject>();
+			EngineLoop.Step();
 			go.move();
-			Assert.Equal(new Vector3(6, 1, 6).ToString(), pair.myPlayerGameObject.transform.position.ToString());
-			Assert.Equal(225f, pair.myPlayerGameObject.transform.eulerAngles.y, 1);
+			Assert.Equal(new Vector3(6, 1, 6).ToString(), mine.transform.position.ToString());
+			Assert.Equal(225f, mine.transform.eulerAngles.y, 1);
 		}
 
 		[Fact]

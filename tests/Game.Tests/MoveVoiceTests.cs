@@ -52,6 +52,11 @@ namespace Game.Tests
 			Assert.True(avatar.GetComponent<Animator>().GetBool("IsWalking"));
 			Hold(KeyCode.UpArrow, 10);
 			Assert.True(avatar.transform.position.y > 0.3f);
+			float y = avatar.transform.position.y;
+			InControl.InputManager.ActiveDevice.RightStickY.Value = 1;
+			for (int i = 0; i < 10; i++) EngineLoop.Step();
+			InControl.InputManager.ActiveDevice.RightStickY.Value = 0;
+			Assert.True(avatar.transform.position.y > y + 0.3f);
 			Hold(KeyCode.Plus, 1);
 			Assert.Equal(1.2f, avatar.transform.localScale.x, 3);
 			EngineLoop.Step();

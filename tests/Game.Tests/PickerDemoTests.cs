@@ -106,15 +106,13 @@ namespace Game.Tests
 			var loading = new GameObject("LoadingText").AddComponent<GUIText>();
 			var text = new GameObject("Example1").AddComponent<Example1_TextAsset>();
 			text.objFile = new TextAsset("v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
-			string folder = Path.Combine(Application.dataPath, "ObjReader", "Sample Files");
-			Media.Obj(folder);
-			new GameObject("Example3").AddComponent<Example3_ExternalFile>().objFileName = "model.obj";
+			new GameObject("Example3").AddComponent<Example3_ExternalFile>();
 			EngineLoop.Step();
 			Assert.True(loading.enabled);
 			EngineLoop.Step();
 			Assert.False(loading.enabled);
 			Assert.Equal(3, GameObject.Find("Object").GetComponent<MeshFilter>().sharedMesh.vertices.Length);
-			Assert.Equal(Color.red, GameObject.Find("model").GetComponent<MeshRenderer>().sharedMaterial.color);
+			Assert.Equal(Color.blue, GameObject.Find("Car_obj").GetComponent<MeshRenderer>().sharedMaterial.color);
 		}
 
 		[Fact]

@@ -26,7 +26,7 @@ namespace Game.Tests
 		static GameObject[] Rows() { return GameObject.FindGameObjectsWithTag("Temporary File Button"); }
 		static string Description(GameObject row) { return row.transform.FindDeepChild("Text").GetComponent<Text>().text; }
 
-		static void Pick(FirstScene s, string path, int fileType)
+		public static void Pick(FirstScene s, string path, int fileType)
 		{
 			s.Edits.fileType = fileType;
 			ImageAndVideoPicker.AndroidPicker.NextImagePath = path;
@@ -63,6 +63,13 @@ namespace Game.Tests
 			string zip = Path.Combine(Files, "rooms", lab.ID.ToString(), "Photos", "zipfile.zip");
 			Assert.True(File.Exists(zip));
 			Assert.Equal(4, ZipFile.OpenRead(zip).Entries.Count(e => e.Name.EndsWith(".jpg")));
+			// The 360 button opens the same picker, and its submit uploads the Photos folder's zip as well.
+			File.Delete(zip);
+			s.Edits.ThreeSixtyFile();
+			gallery.OnSubmitButtonClicked();
+			Until(() => Shown(s.Card) && !Shown(s.Wait));
+			Assert.True(File.Exists(zip));
+			Assert.Empty(EngineLoop.Errors);
 		}
 
 		[Fact]
@@ -157,7 +164,9 @@ namespace Game.Tests
 		public void AnEditedDescriptionIsSavedOnlyWhenChanged()
 		{
 			FirstScene s = OnCard(rows: PhotoOnServer);
+			s.Edits.EditMode();
 			InputField input = Rows().Single().transform.FindDeepChild("FileDescriptionInput").GetComponent<InputField>();
+			Assert.Equal("Empty description for : desk", input.text);
 			input.onEndEdit.Invoke(input.text);
 			Settle();
 			Assert.Equal("", Db.Files[0].FileDescription);

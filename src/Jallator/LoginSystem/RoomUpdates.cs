@@ -115,7 +115,7 @@ namespace Jallator.LoginSystem
 
                 lzip.compressDir(directoryToWrite, 10, zipfile, false);
 
-                UploadFile("zipfile.zip", 1, "zipfile.zip", fileType,string.Empty, "zipfile.zip");
+                UploadFile("zipfile.zip", 1, "zipfile.zip", 0,string.Empty, "zipfile.zip");
 
 
                 myRoomZoom.Close();
@@ -205,16 +205,19 @@ namespace Jallator.LoginSystem
             if (fileType == 0)
             {
                 thumbpath = UIRoom.ReduceFiles(imgPath);
+                StartCoroutine(UploadRoutine(imgPath, 1, tempfilename, 0, string.Empty, thumbpath));
                 StartCoroutine(AddFilesToDBIE(tempfilename, 0, 1, string.Empty));
             }
             else if(fileType == 1)
             {
                 thumbpath = UIRoom.Reduce360Files(imgPath);
+                StartCoroutine(UploadRoutine(imgPath, 1, tempfilename, 1, string.Empty, thumbpath));
                 StartCoroutine(AddFilesToDBIE(tempfilename, 1, 1, string.Empty));
             }
             else if (fileType == 2)
             {
                 thumbpath = UIRoom.CopyPDF(imgPath);
+                StartCoroutine(UploadRoutine(imgPath, 1, tempfilename, 2, string.Empty, thumbpath));
                 var tempBytesForPDF = File.ReadAllBytes(imgPath);
 
                 Paroxe.PdfRenderer.PDFRenderer Renderer = new Paroxe.PdfRenderer.PDFRenderer(); //create a Renderer.
@@ -284,6 +287,7 @@ namespace Jallator.LoginSystem
                 if (!thumbpath.Contains("Error: "))
                 {
                     Debug.Log(thumbpath);
+                    StartCoroutine(UploadRoutine(imgPath, 1, tempfilename, 4, string.Empty, thumbpath));
                     StartCoroutine(AddFilesToDBIE(tempfilename, 3, 1, string.Empty));
                 }
                 else
@@ -506,6 +510,8 @@ namespace Jallator.LoginSystem
                 TempFile.FindChild("FileDescriptionInput", true).GetComponent<InputField>().text = TempFile.FindChild("Text", true).GetComponent<Text>().text;
 
             }
+            // Filling the inputs is no edit: only a text the user changes is sent.
+            myRoomZoom.editMade = false;
             foreach (GameObject TempFile in GameObject.FindGameObjectsWithTag("FileDescriptionPanel"))
             {
                 TempFile.FindChild("Text",true).SetActive(false);
@@ -712,7 +718,7 @@ namespace Jallator.LoginSystem
                 fileLocationServer = Path.Combine(fileLocationServer, Settings.pdfsLocal);
                 fileLocationLocal = Path.Combine(fileLocationLocal, Settings.pdfsLocal);
             }
-            else if (fileType == 3)
+            else if (fileType == 3 || fileType == 4)
             {
                 fileLocationServer = Path.Combine(fileLocationServer, Settings.objLocal);
                 fileLocationLocal = Path.Combine(fileLocationLocal, Settings.objLocal + "/");

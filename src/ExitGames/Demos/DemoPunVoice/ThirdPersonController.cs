@@ -418,7 +418,7 @@ namespace ExitGames.Demos.DemoPunVoice
                             {
                                 animator.SetBool("IsWalking", true);
                             }
-                            else
+                            else if (myDevice.RightStickY.Value == 0)
                             {
                                 updownspeed = 0;
                             }
