@@ -102,8 +102,8 @@ namespace Host
 			foreach (GameObject edit in new[] { scene.Edits.roomNameInput.gameObject, scene.Edits.deleteButton.gameObject, scene.Edits.baseRoom.gameObject, scene.Edits.keyWordsInput.gameObject, scene.Edits.BackButtonEdit }) edit.SetActive(false);
 			// The base rooms in the order RoomUpdates.TurnOnEdits numbers them, and the permission levels.
 			foreach (Dropdown rooms in new[] { scene.CreateRoom.baseRoom, scene.Edits.baseRoom }) Options(rooms, "Show Room", "The Mall", "Studio", "Ocean", "Green Field");
-			foreach (Component window in new Component[] { scene.Guests, scene.AddGuest, scene.AddPublicGuest, scene.UpdateGuest, scene.UpdateMember }) Options(SceneBuilder.Child<Dropdown>(window, "guestClass"), "Attendee - visits", "Editor - adds files");
-			Options(scene.AddMember.permissionDropDown, "Attendee - visits", "Editor - adds files");
+			var levels = new Component[] { scene.Guests, scene.AddGuest, scene.AddPublicGuest, scene.UpdateGuest, scene.UpdateMember }.Select(window => SceneBuilder.Child<Dropdown>(window, "guestClass"));
+			foreach (Dropdown level in levels.Append(scene.AddMember.permissionDropDown)) Options(level, "Attendee - visits", "Editor - adds files");
 			SceneBuilder.Part(scene.Edits.warningOBJ.transform, "Warning Text");
 			scene.Edits.warningOBJ.SetActive(false);
 			// The first screen starts hidden: a failed login with the saved account shows it.
