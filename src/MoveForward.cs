@@ -14,7 +14,7 @@ public class MoveForward : MonoBehaviour {
 	void Start () {
 		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) {
 			if (myView.isMine) {
-                gvr = FindObjectOfType<GvrViewer>();
+                gvr = Resources.FindObjectsOfTypeAll<GvrViewer>()[0];
 				gvr.gameObject.SetActive (true);
 				mainCamera.gameObject.SetActive (true);
 			} 

@@ -119,6 +119,10 @@ namespace Jallator
 				entry.callback = new CallbackHandler.CallbackEvent();
 				this.delegates.Add(entry);
 			}
+			else if (entry.callback == null)
+			{
+				entry.callback = new CallbackHandler.CallbackEvent();
+			}
 			entry.callback.AddListener(call);
 		}
 

@@ -37,7 +37,7 @@ namespace UnityEngine
 	{
 		public float x, y, z, w;
 		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-		internal static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
+		public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
 
 		// Unity applies Euler rotations z, then x, then y.
 		public static Quaternion Euler(float x, float y, float z)

@@ -199,6 +199,7 @@ namespace UnityEngine
 			return texture;
 		}
 		public static object UnloadUnusedAssets() { return null; }
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return EngineLoop.objects.SelectMany(o => o.components).OfType<T>().Where(c => !c.destroyed).ToArray(); }
 	}
 
 	public class GUIText : Behaviour

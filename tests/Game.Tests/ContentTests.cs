@@ -54,14 +54,17 @@ namespace Game.Tests
 		[Fact]
 		public void APhotoFrameLoadsItsPhotoAndSyncsItsValues()
 		{
-			InRoom();
+			OnCard(out me, out lab);
 			Served("Photos", "desk.jpg", Media.WithOrientation(Media.Jpg(14, 7), 6));
 			var owner = Content<CubePictureSettings>(1, 30, c => { c.mySourceFile = "desk.jpg"; c.fileID = 5; c.FileDescription = "my desk"; c.PositionX = 2.5f; });
 			var seen = Content<CubePictureSettings>(2, 30);
+			// The frames are there before the room is joined: joining loads each photo once, so it turns once.
+			JoinRoom();
 			Until(() => Shown(seen) != null && Shown(owner) != null);
 			Assert.Equal(new object[] { "desk.jpg", 5, 2.5f, "my desk" }, new object[] { seen.mySourceFile, seen.fileID, seen.PositionX, seen.descriptionText.text });
 			Assert.Equal(new Vector3(14, 7, .05f).ToString(), seen.transform.localScale.ToString());
 			Assert.Equal(270f, seen.transform.eulerAngles.z, 2);
+			Assert.Equal(270f, owner.transform.eulerAngles.z, 2);
 			Assert.True(File.Exists(LoginSystem.Settings.propsLocal + lab.ID + "/Photos/desk.jpg"));
 			Assert.Equal("Finished Downloading", PlayerPrefs.GetString("Photos"));
 		}

@@ -83,9 +83,14 @@ namespace Game.Tests
 			EngineLoop.Keys.Add(KeyCode.G);
 			EngineLoop.Step();
 			EngineLoop.Keys.Clear();
+			// A locale with a decimal comma still sends the pose with points.
+			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
 			pickup.DropIt();
+			System.Globalization.CultureInfo.CurrentCulture = culture;
 			Until(() => Db.Files[0].FileInitialized == 1);
 			Assert.Equal("3", Db.Files[0].PositionX);
+			Assert.Equal("1.05", Db.Files[0].ScaleX);
 			Assert.Equal(1.05f, float.Parse(Db.Files[0].ScaleX), 3);
 			Assert.False(picture.pickedUp || pickup.GetComponent<Rigidbody>().isKinematic);
 		}
@@ -103,11 +108,36 @@ namespace Game.Tests
 			EngineLoop.Step();
 			EngineLoop.Keys.Clear();
 			Assert.Equal(new Vector3(3, 2, 1).ToString(), picture.transform.position.ToString());
-			Assert.False(pickup.objectInHand);
+			Assert.False(pickup.objectInHand || picture.pickedUp);
 			PlayerPrefs.SetString("roomPermission", "Attendee");
 			pickup.wantPickup = true;
 			Touch(pickup, picture);
 			Assert.False(pickup.objectInHand);
+		}
+
+		[Fact]
+		public void APanelPickedUpElsewhereFollowsItsHolderOnceTheHolderIsInTheRoom()
+		{
+			InRoom();
+			var owner = ContentTests.Content<PDFStartScript>(1, 35, null, "RearQuadPDF");
+			var seen = ContentTests.Content<PDFStartScript>(2, 35, null, "RearQuadPDF");
+			owner.pickedUp = true;
+			owner.holderID = 99;
+			Settle(3);
+			Assert.Empty(EngineLoop.Errors);
+			Assert.Null(seen.transform.parent);
+			var holder = new GameObject("Holder") { tag = "Player" };
+			holder.SetActive(false);
+			holder.AddComponent<PhotonView>().ownerId = 99;
+			holder.AddComponent<SyncText>().myID = 99;
+			holder.SetActive(true);
+			EngineLoop.Step();
+			Assert.Same(holder.transform, seen.transform.parent.parent);
+			Transform carrier = seen.transform.parent;
+			owner.pickedUp = false;
+			Settle(3);
+			Assert.Null(seen.transform.parent);
+			Assert.True(carrier == null);
 		}
 
 		[Fact]

@@ -123,6 +123,14 @@ namespace Game.Tests
 			Assert.Equal(1f, mine.transform.position.z, 3);
 			Assert.False(theirs.mainCamera.gameObject.activeSelf);
 			Assert.Equal(0f, theirs.transform.position.z);
+			// On a phone, my view switches on the scene's VR viewer, which starts off.
+			EngineLoop.Platform = RuntimePlatform.Android;
+			var viewer = new GameObject("GvrViewer");
+			viewer.AddComponent<GvrViewer>();
+			viewer.SetActive(false);
+			Make(1);
+			EngineLoop.Step();
+			Assert.True(viewer.activeSelf);
 		}
 
 		[Fact]

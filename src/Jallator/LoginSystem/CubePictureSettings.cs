@@ -37,12 +37,18 @@ namespace Jallator.LoginSystem{
         public ftp newFTP;
         private int ratioControl=7;
         public Renderer reverseRenderer;
+        private GameObject carrier;
+        private bool fetchingArchive;
+
+        private bool started;
 
         /// <summary>
-        /// Runs again from OnJoinedRoom, which starts a second WaitForSourceFile coroutine. Picture
-        /// points within 2 units of this panel have their grandparent object hidden.
+        /// Runs once, whether the engine or OnJoinedRoom calls it first. Picture points within 2
+        /// units of this panel have their grandparent object hidden.
         /// </summary>
         void Start() {
+            if (started) return;
+            started = true;
             Debug.Log("starting cube picture");
             StartCoroutine(WaitForSourceFile());
             GameObject[] pictures = GameObject.FindGameObjectsWithTag("PicturePoint");
@@ -70,12 +76,14 @@ namespace Jallator.LoginSystem{
             // while it reads "Downloading".
             if (PlayerPrefs.GetString("Photos") == "Not Started") {
                 PlayerPrefs.SetString("Photos", "Downloading");
+                fetchingArchive = true;
+                try {
                 string zipWrite = Path.Combine(directoryToWrite, "zipfile.zip");
                 // A zero-length archive counts as missing, so it is fetched again.
                 if (File.Exists(zipWrite) && new FileInfo(zipWrite).Length == 0) {
                     File.Delete(zipWrite);
                 }
-                newFTP = new ftp(@"ftp://files.example", "uploader@files.example", "<FTP_PASSWORD>");
+                newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
                 DateTime onlineDate = newFTP.getFileCreatedDateTime(Path.Combine(directoryToRead, "zipfile.zip"));
                 Debug.Log("Zipfile Date " + onlineDate);
                 // The local archive is kept unless the server copy is newer than its last local
@@ -108,7 +116,10 @@ namespace Jallator.LoginSystem{
                         lzip.decompress_File(zipWrite, directoryToWrite, errCode, null, null);
                     }
                 }
-                PlayerPrefs.SetString("Photos", "Finished Downloading");
+                } finally {
+                    fetchingArchive = false;
+                    PlayerPrefs.SetString("Photos", "Finished Downloading");
+                }
             }
             // Panels that did not start the archive fetch wait here until it is marked finished.
             while (PlayerPrefs.GetString("Photos") == "Downloading") {
@@ -145,7 +156,7 @@ namespace Jallator.LoginSystem{
                         Directory.CreateDirectory(typeFolder);
                     }
                     Debug.Log("I'm downloading again!!!!!!!!!!!!!!!!!!" + fileName);
-                    newFTP = new ftp(@"ftp://files.example", "uploader@files.example", "<FTP_PASSWORD>");
+                    newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
                     if (newFTP != null) {
                         newFTP.status = 0;
                     }
@@ -243,9 +254,10 @@ namespace Jallator.LoginSystem{
 
         /// <summary>
         /// Uses the last player whose SyncText.myID equals holderID. When no player matches,
-        /// holderObject is left as it was.
+        /// holderObject is null.
         /// </summary>
         public void getHolderGameObject() {
+            holderObject = null;
             var playerC = new List<GameObject>(GameObject.FindGameObjectsWithTag("Player"));
             foreach (GameObject item in playerC) {
                 if (item.GetComponent<SyncText>().myID == holderID) {
@@ -299,18 +311,23 @@ namespace Jallator.LoginSystem{
                 var temphold = this.holderID;
                 this.holderID = (int)stream.ReceiveNext();
                 // On pickup, the panel is put under a new empty object that is a child of the
-                // holder, so it follows the holder.
-                if (pickedUp && !temppick) {
+                // holder, so it follows the holder. Until the holder is in the scene, each update
+                // looks for it again.
+                if (pickedUp && carrier == null) {
                     getHolderGameObject();
-                    GameObject tempParent = new GameObject();
-                    tempParent.transform.SetParent(holderObject.transform);
-                    this.transform.SetParent(tempParent.transform);
+                    if (holderObject != null) {
+                        carrier = new GameObject();
+                        carrier.transform.SetParent(holderObject.transform);
+                        this.transform.SetParent(carrier.transform);
+                    }
                 }
-                // On drop, the panel is detached but keeps its world position.
+                // On drop, the panel is detached but keeps its world position, and the empty
+                // object is destroyed.
                 if (!pickedUp && temppick) {
                     Vector3 temppos = this.transform.position;
                     this.transform.SetParent(null);
                     this.transform.position = temppos;
+                    if (carrier != null) Destroy(carrier);
                 }
                 if (temP == mySourceFile){
                     Debug.Log("nothing changed");
@@ -319,6 +336,13 @@ namespace Jallator.LoginSystem{
                     Debug.Log("WE MADE IT!! " + fileID);
                 }
             }
+        }
+
+        /// <summary>
+        /// A panel destroyed while it fetches the archive releases the panels waiting on it.
+        /// </summary>
+        void OnDestroy() {
+            if (fetchingArchive) PlayerPrefs.SetString("Photos", "Finished Downloading");
         }
 
         public void OnJoinedRoom() {

@@ -15,6 +15,9 @@ namespace Jallator.LoginSystem
 		public string serverAddress = "http://127.0.0.1:5080";
 		public string serverDownloadAddress = "http://127.0.0.1:5080/files/";
 		public string uploadLocation = "rooms/";
+		public string ftpAddress = "ftp://127.0.0.1";
+		public string ftpUser = "uploader";
+		public string ftpPassword = string.Empty;
 		public ftp ftpClient = new ftp("ftp://127.0.0.1", "uploader", string.Empty);
 
 		[Header("PlayerPrefs keys")]

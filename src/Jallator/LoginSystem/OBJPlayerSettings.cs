@@ -40,8 +40,10 @@ namespace Jallator.LoginSystem
         public int holderID;
         public bool pickedUp;
         public GameObject holderObject;
+        private GameObject carrier;
+        private bool fetchingArchive;
         public GameObject holdOnWindow;
-        private global::ftp newFTP = new global::ftp("http://files.example", "user@files.example", "FTP_PASSWORD_PLACEHOLDER");
+        private global::ftp newFTP;
         public string[] fileList;
         public bool allFilesDownloaded = false;
 
@@ -145,7 +147,7 @@ namespace Jallator.LoginSystem
             //changing the size of the OBJ so we guarantee it is the same size for everyone's perspective (end)]
 
             //set it's rotation to zero!
-            myObjectArray[0].transform.localRotation = new Quaternion(0, 0, 0, 0);
+            myObjectArray[0].transform.localRotation = Quaternion.identity;
             //set it's position to zero
             myObjectArray[0].transform.position = transform.position;
 
@@ -255,6 +257,7 @@ namespace Jallator.LoginSystem
         }
         public void getHolderGameObject()
         {
+            holderObject = null;
             List<GameObject> foundPlayers = new List<GameObject>(GameObject.FindGameObjectsWithTag("Player"));
             foreach (GameObject player in foundPlayers)
             {
@@ -283,8 +286,12 @@ namespace Jallator.LoginSystem
 
         }
 
+        private bool started;
+
         void Start()
         {
+            if (started) return;
+            started = true;
             StartCoroutine(WaitForSourceFile());
         }
         public IEnumerator WaitForSourceFile()
@@ -296,11 +303,15 @@ namespace Jallator.LoginSystem
 
             string directoryToRead = Path.Combine(Settings.uploadLocation, PlayerPrefs.GetInt(Settings.roomID).ToString() + "/");
             directoryToRead = Path.Combine(directoryToRead, Settings.objLocal);
+            newFTP = new global::ftp(Settings.ftpAddress, Settings.ftpUser, Settings.ftpPassword);
 
             if (PlayerPrefs.GetString("OBJs") == "Not Started")
             {
 
                 PlayerPrefs.SetString("OBJs", "Downloading");
+                fetchingArchive = true;
+                try
+                {
 
                 string zipWrite = Path.Combine(directoryToWrite, "zipfile.zip");
                 if (File.Exists(zipWrite))
@@ -338,7 +349,7 @@ namespace Jallator.LoginSystem
                 {
                     if (onlineDate != new DateTime(2008, 3, 28))
                     {
-                        newFTP = new global::ftp("ftp://files.example", "user@files.example", "FTP_PASSWORD_PLACEHOLDER");
+                        newFTP = new global::ftp(Settings.ftpAddress, Settings.ftpUser, Settings.ftpPassword);
                         if (newFTP != null)
                         {
                             newFTP.status = 0;
@@ -370,7 +381,12 @@ namespace Jallator.LoginSystem
 
               
 
-                PlayerPrefs.SetString("OBJs", "Finished Downloading");
+                }
+                finally
+                {
+                    fetchingArchive = false;
+                    PlayerPrefs.SetString("OBJs", "Finished Downloading");
+                }
             }
             while (PlayerPrefs.GetString("OBJs") == "Downloading")
             {
@@ -511,7 +527,7 @@ namespace Jallator.LoginSystem
                             if (!File.Exists(Path.Combine(subDirectoryFull, fileName)))
                             {
                                 Debug.Log("I'm downloading again!!!!!!!!!!!!!!!!!!");
-                                global::ftp newFTP = new global::ftp("ftp://files.example", "user@files.example", "FTP_PASSWORD_PLACEHOLDER");
+                                global::ftp newFTP = new global::ftp(Settings.ftpAddress, Settings.ftpUser, Settings.ftpPassword);
 
                                 string filenameNew = Path.Combine(subDirectoryFull, fileName);
 
@@ -585,16 +601,20 @@ namespace Jallator.LoginSystem
                 pickedUp = (bool)stream.ReceiveNext();
                 holderID = (int)stream.ReceiveNext();
 
-                if (pickedUp && !(temppickedUp))
+                if (pickedUp && carrier == null)
                 {
                     getHolderGameObject();
-                    GameObject tempOBJ = new GameObject();
-                    tempOBJ.transform.SetParent(holderObject.transform);
-                    this.transform.SetParent(tempOBJ.transform);
+                    if (holderObject != null)
+                    {
+                        carrier = new GameObject();
+                        carrier.transform.SetParent(holderObject.transform);
+                        this.transform.SetParent(carrier.transform);
+                    }
                 }
                 if (!pickedUp && (temppickedUp))
                 {
                     this.transform.SetParent(null);
+                    if (carrier != null) Destroy(carrier);
                 }
 
                 if (tempSourceFileName == mySourceFile)
@@ -609,6 +629,11 @@ namespace Jallator.LoginSystem
                 }
             }
 
+        }
+
+        void OnDestroy()
+        {
+            if (fetchingArchive) PlayerPrefs.SetString("OBJs", "Finished Downloading");
         }
 
         public void OnJoinedRoom()

@@ -42,11 +42,17 @@ namespace Jallator.LoginSystem
         public bool pickedUp = false;
         public int holderID;
         public GameObject holderObject;
-        private ftp newFTP = new ftp("ftp://files.example", "uploader@files.example", "FTP_PASSWORD_PLACEHOLDER");
+        private GameObject carrier;
+        private bool fetchingArchive;
+        private ftp newFTP;
+
+        private bool started;
 
         void Start()
         {
-            // OnJoinedRoom calls Start again, so this coroutine can run more than once per panel.
+            // OnJoinedRoom calls Start too, so only the first call starts the coroutine.
+            if (started) return;
+            started = true;
             StartCoroutine(WaitForSourceFile());
             GameObject[] gos = GameObject.FindGameObjectsWithTag("PicturePoint");
             foreach (GameObject go in gos)
@@ -71,12 +77,16 @@ namespace Jallator.LoginSystem
             directoryToWrite = Path.Combine(directoryToWrite, Settings.pdfsLocal);
             var directoryToRead = Path.Combine(Settings.uploadLocation, PlayerPrefs.GetInt(Settings.roomID).ToString() + "/");
             directoryToRead = Path.Combine(directoryToRead, Settings.pdfsLocal);
+            newFTP = new ftp(Settings.ftpAddress, Settings.ftpUser, Settings.ftpPassword);
             // The PlayerPrefs "PDFs" flag is shared by every panel. Only the panel that finds "Not
             // Started" fetches the archive, and the others wait below while it reads
             // "Downloading". With any other value there is no fetch and no wait.
             if (PlayerPrefs.GetString("PDFs") == "Not Started")
             {
                 PlayerPrefs.SetString("PDFs", "Downloading");
+                fetchingArchive = true;
+                try
+                {
                 var zipWrite = Path.Combine(directoryToWrite, "zipfile.zip");
                 // A zero-length archive from an earlier run is removed so it is fetched again.
                 if (File.Exists(zipWrite) && new FileInfo(zipWrite).Length == 0)
@@ -98,7 +108,7 @@ namespace Jallator.LoginSystem
                 }
                 if (!File.Exists(zipWrite) && (onlineDate) != new DateTime(2008, 3, 28))
                 {
-                    newFTP = new ftp("ftp://files.example", "uploader@files.example", "FTP_PASSWORD_PLACEHOLDER");
+                    newFTP = new ftp(Settings.ftpAddress, Settings.ftpUser, Settings.ftpPassword);
                     if (newFTP != null) { newFTP.status = 0; }
                     newFTP.download(Path.Combine(directoryToRead, "zipfile.zip"), zipWrite);
                     // Polls once per frame until status reaches 3, showing progress on both faces.
@@ -119,8 +129,14 @@ namespace Jallator.LoginSystem
                         lzip.decompress_File(zipWrite, directoryToWrite, otherThing, null, null);
                     }
                 }
-                // Set on every path through this block, so waiting panels are always released.
-                PlayerPrefs.SetString("PDFs", "Finished Downloading");
+                // Set on every path through this block, a throw too, so waiting panels are always
+                // released. OnDestroy releases them when the panel goes away mid-fetch.
+                }
+                finally
+                {
+                    fetchingArchive = false;
+                    PlayerPrefs.SetString("PDFs", "Finished Downloading");
+                }
             }
 
             while (PlayerPrefs.GetString("PDFs") == "Downloading")
@@ -261,11 +277,11 @@ namespace Jallator.LoginSystem
 
 
         /// <summary>
-        /// If several players match, the last one wins. If none matches, holderObject is left
-        /// unchanged.
+        /// If several players match, the last one wins. If none matches, holderObject is null.
         /// </summary>
         public void getHolderGameObject()
         {
+            holderObject = null;
             List<GameObject> players = new List<GameObject>(GameObject.FindGameObjectsWithTag("Player"));
             foreach (GameObject player in players)
             {
@@ -322,20 +338,24 @@ namespace Jallator.LoginSystem
                 FileInitialized = (int)stream.ReceiveNext();
                 pickedUp = (bool)stream.ReceiveNext();
                 holderID = (int)stream.ReceiveNext();
-                if (pickedUp && !ce)
+                if (pickedUp && carrier == null)
                 {
                     getHolderGameObject();
                     // The panel is parented to a new empty child of the holder, so it follows the
-                    // holder.
-                    var blah = new GameObject();
-                    blah.transform.SetParent(holderObject.transform);
-                    transform.SetParent(blah.transform);
+                    // holder. Until the holder is in the scene, each update looks for it again.
+                    if (holderObject != null)
+                    {
+                        carrier = new GameObject();
+                        carrier.transform.SetParent(holderObject.transform);
+                        transform.SetParent(carrier.transform);
+                    }
                 }
                 // On release, the position and rotation come from the last synced values. Scale is
-                // not reapplied.
+                // not reapplied, and the empty parent is destroyed.
                 if (!pickedUp && ce)
                 {
                     transform.SetParent(null);
+                    if (carrier != null) Destroy(carrier);
                     transform.position = new Vector3(PositionX, PositionY, PositionZ);
                     transform.eulerAngles = new Vector3(RotationX, RotationY, RotationZ);
                 }
@@ -351,13 +371,17 @@ namespace Jallator.LoginSystem
             }
         }
 
+        void OnDestroy()
+        {
+            if (fetchingArchive) PlayerPrefs.SetString("PDFs", "Finished Downloading");
+        }
+
         /// <summary>
         /// Called when successfully joined a room.
         /// </summary>
         public void OnJoinedRoom()
         {
-            // Runs Start again, which starts another coroutine and repeats the PicturePoint
-            // hiding.
+            // Start does nothing when it has already run.
             Start();
         }
     }

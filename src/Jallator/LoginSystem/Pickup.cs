@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
@@ -255,15 +256,15 @@ namespace Jallator.LoginSystem
 			LoginSystem.logger.LogInfo("[Pickup ] Trying to update Object: " + objectID + "!");
 			WWWForm newForm = new WWWForm ();
 			newForm.AddField ("ObjectID", objectID);
-			newForm.AddField ("PositionX", updateObject.transform.position.x.ToString ());
-			newForm.AddField ("PositionY", updateObject.transform.position.y.ToString ());
-			newForm.AddField ("PositionZ", updateObject.transform.position.z.ToString ());
-			newForm.AddField ("RotationX", updateObject.transform.eulerAngles.x.ToString ());
-			newForm.AddField ("RotationY", updateObject.transform.eulerAngles.y.ToString ());
-			newForm.AddField ("RotationZ", updateObject.transform.eulerAngles.z.ToString ());
-			newForm.AddField ("ScaleX", updateObject.transform.localScale.x.ToString ());
-			newForm.AddField ("ScaleY", updateObject.transform.localScale.y.ToString ());
-			newForm.AddField ("ScaleZ", updateObject.transform.localScale.z.ToString ());
+			newForm.AddField ("PositionX", updateObject.transform.position.x.ToString (CultureInfo.InvariantCulture));
+			newForm.AddField ("PositionY", updateObject.transform.position.y.ToString (CultureInfo.InvariantCulture));
+			newForm.AddField ("PositionZ", updateObject.transform.position.z.ToString (CultureInfo.InvariantCulture));
+			newForm.AddField ("RotationX", updateObject.transform.eulerAngles.x.ToString (CultureInfo.InvariantCulture));
+			newForm.AddField ("RotationY", updateObject.transform.eulerAngles.y.ToString (CultureInfo.InvariantCulture));
+			newForm.AddField ("RotationZ", updateObject.transform.eulerAngles.z.ToString (CultureInfo.InvariantCulture));
+			newForm.AddField ("ScaleX", updateObject.transform.localScale.x.ToString (CultureInfo.InvariantCulture));
+			newForm.AddField ("ScaleY", updateObject.transform.localScale.y.ToString (CultureInfo.InvariantCulture));
+			newForm.AddField ("ScaleZ", updateObject.transform.localScale.z.ToString (CultureInfo.InvariantCulture));
 			newForm.AddField ("FileInitialized", fileInitialized);
 
 
@@ -321,9 +322,11 @@ namespace Jallator.LoginSystem
             }
             thirdPersonCamera.transform.localPosition = new Vector3(0, 1.12f, -2f);
             thirdPersonCamera.transform.localRotation = Quaternion.Euler(0, 0, 0);
-            // For wrapped items this detaches the item from its empty wrapper, which stays under
-            // the player.
+            // For wrapped items this detaches the item from its empty wrapper, which is then
+            // destroyed.
+            Transform wrapper = itemCarried.transform.parent;
             itemCarried.transform.SetParent(null);
+            if (wrapper != null && wrapper != this.transform) Destroy(wrapper.gameObject);
             gameObject.GetComponent<Rigidbody>().isKinematic = false;
             wantPickup = false;
         }
@@ -332,7 +335,13 @@ namespace Jallator.LoginSystem
 		/// player.
 		/// </summary>
 		public void CancelPickup() {
+			Transform wrapper = tempObject.parent;
 			tempObject.SetParent(null);
+			if (wrapper != null && wrapper != this.transform) Destroy(wrapper.gameObject);
+			if (tempObject.name.Contains("Cube")) tempObject.GetComponent<CubePictureSettings>().pickedUp = false;
+			else if (tempObject.name.Contains("PDF")) tempObject.GetComponent<PDFStartScript>().pickedUp = false;
+			else if (tempObject.name.Contains("Sphere")) tempObject.GetComponent<SpherePictureSettings>().pickedUp = false;
+			else if (tempObject.name.Contains("OBJPlayer")) tempObject.GetComponent<OBJPlayerSettings>().pickedUp = false;
 			objectInHand = false;
 			wantPickup = false;
 			Debug.Log("crrent rotation" + tempObject.transform.eulerAngles.ToString() + "\n old position " + escapeTransform.ToString());

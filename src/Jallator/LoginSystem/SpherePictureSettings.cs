@@ -28,7 +28,7 @@ namespace Jallator.LoginSystem
         public string mySourceFile = "empty";
         public string FileDescription;
 		public int FileInitialized;
-        ftp newFTP = new ftp("ftp://files.example", "uploader@files.example", "FTP_PASSWORD");
+        ftp newFTP;
         public Text descriptionText;
         public GameObject descriptionObject;
         public Text descriptionTextReverse;
@@ -36,8 +36,13 @@ namespace Jallator.LoginSystem
         public bool pickedUp;
         public GameObject holderObject;
         public int holderID;
+        private GameObject carrier;
+        private bool fetchingArchive;
+        private bool started;
         // Use this for initialization
         void Start() {
+            if (started) return;
+            started = true;
             StartCoroutine(WaitForSourceFile());
 		}
 
@@ -51,6 +56,7 @@ namespace Jallator.LoginSystem
             directoryToWrite = Path.Combine(directoryToWrite, LoginSystem.Settings.photos360MonoLocal);
             string directoryToRead = Path.Combine(LoginSystem.Settings.uploadLocation, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString() + "/");
             directoryToRead = Path.Combine(directoryToRead, LoginSystem.Settings.photos360MonoLocal);
+            newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
             
 
             // The "Photos360" PlayerPrefs value is shared by every sphere on this device. Only the
@@ -58,6 +64,8 @@ namespace Jallator.LoginSystem
             if (PlayerPrefs.GetString("Photos360") == "Not Started")
             {
                 PlayerPrefs.SetString("Photos360", "Downloading");
+                fetchingArchive = true;
+                try {
                 
                 string zipWrite = Path.Combine(directoryToWrite, "zipfile.zip");
 
@@ -107,7 +115,10 @@ namespace Jallator.LoginSystem
                 
                 // Set even when nothing was downloaded, so the spheres waiting below never stay
                 // stuck on "Downloading".
-                PlayerPrefs.SetString("Photos360", "Finished Downloading");
+                } finally {
+                    fetchingArchive = false;
+                    PlayerPrefs.SetString("Photos360", "Finished Downloading");
+                }
             }
 
             while (PlayerPrefs.GetString("Photos360") == "Downloading")
@@ -172,9 +183,10 @@ namespace Jallator.LoginSystem
 
         /// <summary>
         /// Matches players by SyncText.myID. If there are duplicates the last match wins, and if
-        /// none match, holderObject keeps its old value.
+        /// none match, holderObject is null.
         /// </summary>
         public void getHolderGameObject() {
+            holderObject = null;
 
             List<GameObject> list = new List<GameObject>(GameObject.FindGameObjectsWithTag("Player"));
             foreach (GameObject ob in list)
@@ -285,23 +297,34 @@ namespace Jallator.LoginSystem
                 this.holderID = (int)stream.ReceiveNext();
 
                 // On pickup, the sphere is parented under a new empty child of the holder, so it
-                // follows that player.
-                if(pickedUp == true && prevPickup == false) {
+                // follows that player. Until the holder is in the scene, each update looks again.
+                if(pickedUp == true && carrier == null) {
                     getHolderGameObject();
-                    GameObject emptyTransform = new GameObject();
-                    emptyTransform.transform.SetParent(holderObject.transform);
-                    this.transform.SetParent(emptyTransform.transform);
+                    if (holderObject != null) {
+                        carrier = new GameObject();
+                        carrier.transform.SetParent(holderObject.transform);
+                        this.transform.SetParent(carrier.transform);
+                    }
                 }
 
-                // On drop, the sphere is detached to the scene root.
+                // On drop, the sphere is detached to the scene root and the empty child destroyed.
                 if (pickedUp == false && prevPickup == true) {
                     this.transform.SetParent(null);
+                    if (carrier != null) Destroy(carrier);
                 }
 			}
 		}
 
         /// <summary>
-        /// Photon callback. It starts the download-and-load coroutine again after a room is joined.
+        /// A sphere destroyed while it fetches the archive releases the spheres waiting on it.
+        /// </summary>
+        void OnDestroy() {
+            if (fetchingArchive) PlayerPrefs.SetString("Photos360", "Finished Downloading");
+        }
+
+        /// <summary>
+        /// Photon callback. It starts the download-and-load coroutine after a room is joined, unless
+        /// Start has already started it.
         /// </summary>
         public void OnJoinedRoom() {
             Start();

@@ -236,11 +236,14 @@ namespace Jallator.LoginSystem
                 while (!w.isDone)
                     yield return new WaitForEndOfFrame();
 
-            relationshipsDownloaded = true;
             relationshipsDownloadedInProgress = false;
 
             if (w.error != null)
+            {
                     Debug.LogError(w.error);
+                    yield break;
+            }
+            relationshipsDownloaded = true;
                 Debug.Log(w.text);
                 if (!w.text.Contains("false"))
                 {

@@ -264,6 +264,10 @@ namespace ExitGames.Demos.DemoPunVoice
                     this.GetComponent<Rigidbody>().useGravity = !this.GetComponent<Rigidbody>().useGravity;
                     gravityToggle = true;
                 }
+                else if (!Input.GetKey(KeyCode.F))
+                {
+                    gravityToggle = false;
+                }
 
                 if (Input.GetKey(KeyCode.Z))
                 {
@@ -716,12 +720,13 @@ namespace ExitGames.Demos.DemoPunVoice
                 UI.gameObject.SetActive(true);
                 Debug.Log("File Made it" + localLocation);
 
-                // If the shrunk file is still locked the upload is skipped, but the server is
-                // still told about the new thumbnail below.
-                if (!FileLocked.IsFileLocked(thumbFileName))
+                // The upload waits until the shrunk file is unlocked, so the server is only told
+                // about a thumbnail that was sent.
+                while (FileLocked.IsFileLocked(thumbFileName))
                 {
-                    LoginSystem.Settings.ftpClient.upload(uploadLocation, thumbFileName, "Photos", PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString(), "yes");
+                    yield return new WaitForEndOfFrame();
                 }
+                LoginSystem.Settings.ftpClient.upload(uploadLocation, thumbFileName, "Photos", PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString(), "yes");
 
                 Debug.Log("Upload complete to " + uploadLocation);
                 LoginSystem.logger.LogInfo("[Login System] Trying to upload thumb1: " + thumb1File + "!");
@@ -755,6 +760,7 @@ namespace ExitGames.Demos.DemoPunVoice
                 {
                     LoginSystem.logger.LogInfo("File Failed to update password. Result: " + w.text);
                 }
+                w.Dispose();
             }
         }
     }

@@ -93,7 +93,7 @@ namespace ExitGames.Demos.DemoPunVoice
             {
                 LoginSystem.logger.LogInfo("Failed to update room name. Result: " + w.text);
             }
-
+            w.Dispose();
         }
     }
 
