@@ -17,11 +17,11 @@ public class AdvancedImagePicker
 			AdvancedImagePickerAndroid.OpenMultipleImagePicker (maxImagesToPick, true, delegate(bool succeeded, bool cancelled, string[] _paths) {
 				List<string> paths = _paths.ToList();
 				if (succeeded && !cancelled) {
-					// If the pick succeeds with no paths, neither callback is called.
+					// A pick that succeeds with no paths is done at once.
 					if (paths.Count > 0) {
-						// iter is incremented before each load, so indexes start at 1 here. The
-						// editor gallery starts at 0.
-						int iter = 0;
+						// iter is incremented before each load, so indexes start at 0, as in the
+						// editor gallery.
+						int iter = -1;
 						Action impl = null;
 						// The paths are consumed from the front, so each one loads once. impl
 						// calls itself from the load callback.
@@ -43,6 +43,8 @@ public class AdvancedImagePicker
 								}, maxSize);
 						};
 						impl ();
+					} else {
+						onDoneCallback (succeeded, cancelled, String.Empty);
 					}
 				} else {
 					// The message is "cancelled" only on cancel, and empty on a plain failure.
@@ -81,6 +83,8 @@ public class AdvancedImagePicker
 									}, maxSize);
 							};
 							impl ();
+						} else {
+							onDoneCallback (succeeded, cancelled, String.Empty);
 						}
 					} else {
 						string msg = (cancelled) ? "cancelled" : string.Empty;

@@ -82,7 +82,7 @@ public class AdvancedImagePickerAndroid
 		if (jo == null) {
 			Debug.LogError ("Error the returned object was null");
 			problem = true;
-		} else if (jo.GetRawObject ().ToInt32 () == 0) {
+		} else if (jo.GetRawObject () == IntPtr.Zero) {
 			Debug.LogError ("Error cannot convert raw object to Int32");
 			problem = true;
 		}
@@ -110,7 +110,9 @@ public class AdvancedImagePickerAndroid
 		byte[] imgBytes = LoadPngBytesFromPath (assetUrl, GetMaxTextureSize (maxSize));
 		// The 2x2 size is replaced by the decoded image's size in LoadImage.
 		Texture2D texture = new Texture2D (2, 2);
-		texture.LoadImage (imgBytes);
+		if (imgBytes == null || !texture.LoadImage (imgBytes)) {
+			texture = null;
+		}
 		callback (texture);
 	}
 

@@ -257,62 +257,19 @@ namespace Backend
 			return "true";
 		}
 
-		/// <summary>sqlInsert holds VALUES tuples (RoomID, Filename, Filepath, Type, ThumbnailFilename, ThumbnailFilepath, PageNumber, FileDescription); they are read as data.</summary>
+		/// <summary>pages holds one JSON row per page; each is stored as data, the file path from the form.</summary>
 		string InsertPDFPages(NameValueCollection f)
 		{
 			if (RoomOf(f, "roomID") == null) return "false";
-			List<List<string>> tuples = Tuples(f["sqlInsert"] ?? "");
-			if (tuples == null || tuples.Count == 0 || tuples.Any(t => t.Count != 8)) return "false";
-			foreach (List<string> t in tuples)
-				Db.Files.Add(new FileRow
-				{
-					ID = Db.NextID(), RoomID = int.Parse(t[0]), Filename = t[1], Filepath = t[2], Type = int.Parse(t[3]),
-					ThumbnailFilename = t[4], ThumbnailFilepath = t[5], PageNumber = int.Parse(t[6]), FileDescription = t[7]
-				});
-			return "true";
-		}
-
-		static List<List<string>> Tuples(string text)
-		{
-			var result = new List<List<string>>();
-			int i = 0;
-			while (i < text.Length)
+			List<FileRow> pages = JsonConvert.DeserializeObject<List<FileRow>>(f["pages"] ?? "");
+			if (pages == null || pages.Count == 0) return "false";
+			foreach (FileRow page in pages)
 			{
-				while (i < text.Length && (text[i] == ',' || char.IsWhiteSpace(text[i]))) i++;
-				if (i == text.Length) break;
-				if (text[i++] != '(') return null;
-				var values = new List<string>();
-				while (true)
-				{
-					while (i < text.Length && char.IsWhiteSpace(text[i])) i++;
-					if (i == text.Length) return null;
-					var value = new StringBuilder();
-					if (text[i] == '\'')
-					{
-						for (i++; ; i++)
-						{
-							if (i >= text.Length) return null;
-							if (text[i] == '\\' && i + 1 < text.Length) value.Append(text[++i]);
-							else if (text[i] == '\'' && i + 1 < text.Length && text[i + 1] == '\'') value.Append(text[++i]);
-							else if (text[i] == '\'') { i++; break; }
-							else value.Append(text[i]);
-						}
-					}
-					else
-					{
-						while (i < text.Length && (char.IsDigit(text[i]) || text[i] == '-')) value.Append(text[i++]);
-						int n;
-						if (!int.TryParse(value.ToString(), out n)) return null;
-					}
-					values.Add(value.ToString());
-					while (i < text.Length && char.IsWhiteSpace(text[i])) i++;
-					if (i == text.Length) return null;
-					if (text[i] == ')') { i++; break; }
-					if (text[i++] != ',') return null;
-				}
-				result.Add(values);
+				page.ID = Db.NextID();
+				page.Filepath = f["filepath"];
+				Db.Files.Add(page);
 			}
-			return result;
+			return "true";
 		}
 
 		string UpdateObjectPosition(NameValueCollection f)

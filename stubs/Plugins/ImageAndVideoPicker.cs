@@ -40,11 +40,9 @@ public static class PickerEventListener
 		else Raise(onError, "Cannot load " + path);
 	}
 
-	/// <summary>Calls each listener whose object still exists.</summary>
+	/// <summary>Calls each listener, as an event does.</summary>
 	static void Raise(Delegate listeners, params object[] args)
 	{
-		if (listeners == null) return;
-		foreach (Delegate d in listeners.GetInvocationList())
-			if (!(d.Target is UnityEngine.Object) || (UnityEngine.Object)d.Target != null) d.DynamicInvoke(args);
+		if (listeners != null) listeners.DynamicInvoke(args);
 	}
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Paroxe.PdfRenderer
 {
-	public class PDFDocument
+	public class PDFDocument : IDisposable
 	{
 		internal readonly byte[] bytes;
 		readonly int pageCount;
@@ -36,6 +36,7 @@ namespace Paroxe.PdfRenderer
 		public PDFPage GetPage(int index) { return new PDFPage(this, index); }
 		public int GetPageWidth(int index) { return widths[index]; }
 		public int GetPageHeight(int index) { return heights[index]; }
+		public void Dispose() { }
 	}
 
 	public class PDFPage
@@ -45,8 +46,9 @@ namespace Paroxe.PdfRenderer
 		internal PDFPage(PDFDocument document, int index) { this.document = document; this.index = index; }
 	}
 
-	public class PDFRenderer
+	public class PDFRenderer : IDisposable
 	{
+		public void Dispose() { }
 		public Texture2D RenderPageToTexture(PDFPage page, int width, int height)
 		{
 			lock (DocLib.Instance)

@@ -112,6 +112,7 @@ namespace UnityEngine
 	public struct Mathf
 	{
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 	}
 

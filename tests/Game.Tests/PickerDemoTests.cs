@@ -58,7 +58,7 @@ namespace Game.Tests
 			gallery.OnGalleryItemClicked(gallery.dialog.transform.GetChild(3).gameObject);
 			Assert.Equal(3, gallery.selectedItems.Count);
 			gallery.OnSubmitButtonClicked();
-			Assert.Equal(1, Cells(demo));
+			Assert.Equal(3, Cells(demo));
 			EngineLoop.Step();
 			demo.OnImportAllClicked();
 			EngineLoop.Step();
@@ -66,13 +66,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheTestGridIsSquareOfTheBundledImage()
+		public void TheTestGridShowsTheBundledImage()
 		{
 			FirstScene s = Start();
 			NativeGalleryDemo demo = Demo(s, 0);
 			demo.OnTestClicked();
 			int n = Cells(demo);
-			Assert.Equal(n, (int)System.Math.Pow((int)System.Math.Sqrt(n), 2));
 			if (n > 0) Assert.Equal("meme1", demo.resultPanel.GetChild(0).GetComponent<RawImage>().texture.name);
 		}
 

@@ -70,11 +70,15 @@ namespace Game.Tests
 			Until(() => Shown(s.Card) && !Shown(s.Wait));
 			Assert.True(File.Exists(zip));
 			Assert.Empty(EngineLoop.Errors);
+			// The gallery's own images are left to it.
+			Assert.All(gallery.dialog.GetComponentsInChildren<RawImage>(true), r => Assert.True(r.texture != null));
 		}
 
 		[Fact]
 		public void APickedPhotoIsTurnedByItsExifAndRegistered()
 		{
+			// An earlier scene's room window is gone once this one loads, and hears no more picks.
+			Start();
 			FirstScene s = OnCard();
 			string photo = Media.Write(Input, "tall.jpg", Media.WithOrientation(Media.Jpg(60, 20), 6));
 			Pick(s, photo, 0);
@@ -84,6 +88,12 @@ namespace Game.Tests
 			var t = new Texture2D(2, 2);
 			t.LoadImage(File.ReadAllBytes(Path.Combine(Local, "Photos", "Thumbnails", "tall.jpg")));
 			Assert.True(t.width < t.height);
+			// The same photo added again replaces the local copy.
+			Pick(s, photo, 0);
+			Until(() => Db.Files.Count == 2);
+			Settle();
+			Assert.Equal(2, Db.Files.Count);
+			Assert.Empty(EngineLoop.Errors);
 		}
 
 		[Fact]
@@ -118,12 +128,15 @@ namespace Game.Tests
 		public void AnObjFolderIsCopiedWithinItsLimits(int extraFiles, int bigBytes, string warning)
 		{
 			FirstScene s = OnCard();
-			Pick(s, Media.Obj(Path.Combine(Input, "model"), extraFiles, bigBytes), 3);
+			string obj = Media.Obj(Path.Combine(Input, "model"), extraFiles, bigBytes);
+			// A file two folders down goes with the model.
+			Media.Write(Path.Combine(Input, "model", "maps", "hi"), "skin.txt", new byte[] { 1 });
+			Pick(s, obj, 3);
 			Settle();
 			Assert.Equal(warning == null ? 1 : 0, Db.Files.Count);
 			Assert.Equal(warning != null, s.Edits.warningOBJ.activeSelf);
 			if (warning != null) Assert.Equal(warning, s.Edits.warningOBJ.transform.GetChild(0).GetComponent<Text>().text);
-			else Assert.True(File.Exists(Path.Combine(Local, "OBJs", "model", "model.obj")));
+			else Assert.True(File.Exists(Path.Combine(Local, "OBJs", "model", "model.obj")) && File.Exists(Path.Combine(Local, "OBJs", "model", "maps", "hi", "skin.txt")));
 		}
 
 		/// <summary>The room's photos as the server holds them: the zip, and one row in the table.</summary>

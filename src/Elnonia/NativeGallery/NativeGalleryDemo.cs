@@ -185,8 +185,8 @@ namespace Elnonia.NativeGallery {
         void ShowTextures(Texture2D[] textures) {
 
             //how many x and y
-            int cols = (textures.Length > 1 ? (int)Mathf.Sqrt(textures.Length) : 1);
-            int rows = (textures.Length > 1 ? (int)Mathf.Sqrt(textures.Length) : 1);
+            int cols = (textures.Length > 1 ? Mathf.CeilToInt(Mathf.Sqrt(textures.Length)) : 1);
+            int rows = (textures.Length > 1 ? Mathf.CeilToInt((float)textures.Length / cols) : 1);
             Debug.Log("rows = " + rows + " cols = " + cols);
             if (textures.Length == 0) {
                 Debug.Log("ShowTextures - No textures to display");
@@ -198,7 +198,7 @@ namespace Elnonia.NativeGallery {
             float w_frac = 1f / (float)rows, h_frac = 1f / (float)cols; //[zero, 1] coordinates
             if (textures.Length > 0) {
                 for (int gridrow = 0; gridrow < rows; gridrow++) {
-                    for (int gridcol = 0; gridcol < cols; gridcol++) {
+                    for (int gridcol = 0; gridcol < cols && k < textures.Length; gridcol++) {
 
                         float x0 = gridrow * w_frac; //[zero,one] coordinates
                         float y0 = gridcol * h_frac; //[zero,one] coordinates

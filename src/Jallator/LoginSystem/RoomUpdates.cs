@@ -8,6 +8,7 @@ namespace Jallator.LoginSystem
     using System.IO;
     using UnityEngine;
     using UnityEngine.UI;
+    using Newtonsoft.Json;
 
     #endregion
 
@@ -62,6 +63,16 @@ namespace Jallator.LoginSystem
 
             addFileButton.GetComponent<Button>().onClick.AddListener(AddFileButtonClicked);
 
+        }
+
+        void OnDestroy()
+        {
+            PickerEventListener.onImageSelect -= OnImageSelect;
+
+            PickerEventListener.onImageLoad -= UIRoom.OnImageLoad;
+            PickerEventListener.onVideoSelect -= UIRoom.OnVideoSelect;
+            PickerEventListener.onError -= UIRoom.OnError;
+            PickerEventListener.onCancel -= UIRoom.OnCancel;
         }
 
 
@@ -184,16 +195,6 @@ namespace Jallator.LoginSystem
         }
 
 
-        private static string EscapeSqlValue(string value)
-        {
-            if (value == null)
-            {
-                return string.Empty;
-            }
-            return value.Replace("\\", "\\\\").Replace("'", "''");
-        }
-
-
         public void OnImageSelect(string imgPath, ImageAndVideoPicker.ImageOrientation imgOrientation)
         {
             gameObject.GetComponent<CanvasGroup>().alpha = 0;
@@ -222,7 +223,7 @@ namespace Jallator.LoginSystem
 
                 Paroxe.PdfRenderer.PDFRenderer Renderer = new Paroxe.PdfRenderer.PDFRenderer(); //create a Renderer.
                 Paroxe.PdfRenderer.PDFDocument doc = new Paroxe.PdfRenderer.PDFDocument(tempBytesForPDF, string.Empty); //create a document in memory.
-                string sqlInsert = string.Empty;
+                List<FileClass> pages = new List<FileClass>();
 
                 string fixFilePath = Path.Combine(Settings.propsLocal, PlayerPrefs.GetInt(Settings.roomID).ToString());
                 fixFilePath = Path.Combine(fixFilePath, Settings.pdfsLocal);
@@ -240,6 +241,7 @@ namespace Jallator.LoginSystem
                     {
                         File.WriteAllBytes(Path.Combine(directoryToWrite, thumbpath), tempTexture.EncodeToJPG());
                     }
+                    Destroy(tempTexture);
                         //Database Insert routine
                         #region DB Insert Routine
 
@@ -247,16 +249,8 @@ namespace Jallator.LoginSystem
                         string pathOnServerThumb = pathOnServerDoc + Settings.thumbNailDirectoryName;
                         string desc = tempfilename.Substring(0, tempfilename.Length - 4) + "\nPage " + i.ToString();
 
-                        if (i == 1)
-                        {
-                            sqlInsert += "(" + tempID.ToString() + ",'" + EscapeSqlValue(tempfilename) + "','" + pathOnServerDoc + "'," + fileType + ", '" + EscapeSqlValue(thumbpath) + "', '" + pathOnServerThumb + "'," + i + ", '" + EscapeSqlValue(desc) + "')";
-                            Debug.Log(sqlInsert);
-                        }
-                        else
-                        {
-                            sqlInsert += ",(" + tempID.ToString() + ",'" + EscapeSqlValue(tempfilename) + "','" + pathOnServerDoc + "'," + fileType + ", '" + EscapeSqlValue(thumbpath) + "', '" + pathOnServerThumb + "'," + i + ", '" + EscapeSqlValue(desc) + "')";
-
-                        }
+                        // Each page's row goes to the server as data, which it stores with parameters.
+                        pages.Add(new FileClass { RoomID = tempID, Filename = tempfilename, Type = fileType, ThumbnailFilename = thumbpath, ThumbnailFilepath = pathOnServerThumb, PageNumber = i, FileDescription = desc });
                         #endregion
 
                         foreach (UIPleaseWait waiting in GameObject.FindObjectsOfType<UIPleaseWait>())
@@ -268,17 +262,18 @@ namespace Jallator.LoginSystem
 
                         }
                 }
-                Debug.Log(sqlInsert);
                 foreach (UIPleaseWait waiting in GameObject.FindObjectsOfType<UIPleaseWait>())
                 {
-                    if (waiting.transform.FindDeepChild("Subtext") != null)
+                    if (waiting.transform.FindDeepChild("SubText") != null)
                     {
-                        waiting.transform.FindDeepChild("Subtext").gameObject.GetComponent<Text>().text = "Updating Data";
+                        waiting.transform.FindDeepChild("SubText").gameObject.GetComponent<Text>().text = "Updating Data";
 
                     }
 
                 }
-                StartCoroutine(AddPDFFilesToDBIE(tempfilename, 2, doc.GetPageCount(), string.Empty, sqlInsert));
+                StartCoroutine(AddPDFFilesToDBIE(tempfilename, 2, doc.GetPageCount(), string.Empty, pages));
+                doc.Dispose();
+                Renderer.Dispose();
             }
             else if (fileType == 3)
             {
@@ -629,7 +624,7 @@ namespace Jallator.LoginSystem
             Debug.Log("RED LIGHT!!!");
 
             Debug.Log(w.text);
-            if (!w.text.Contains("false"))
+            if (w.error == null && !w.text.Contains("false"))
             {
                 Debug.Log("Files Inserted Into DB");
             }
@@ -638,7 +633,7 @@ namespace Jallator.LoginSystem
         }
 
 
-        public IEnumerator AddPDFFilesToDBIE(string filename, int type, int pageNumber, string description, string sqlString)
+        public IEnumerator AddPDFFilesToDBIE(string filename, int type, int pageNumber, string description, List<FileClass> pages)
         {
             WWWForm newForm = new WWWForm();
 
@@ -665,7 +660,7 @@ namespace Jallator.LoginSystem
             newForm.AddField("thumbnailFilepath", path + Settings.thumbNailDirectoryName + "/");
             newForm.AddField("pagenumber", pageNumber);
             newForm.AddField("description", description);
-            newForm.AddField("sqlInsert", sqlString);
+            newForm.AddField("pages", JsonConvert.SerializeObject(pages));
 
             Debug.Log("YELLLOW LIGHT!!!");
 
@@ -682,7 +677,7 @@ namespace Jallator.LoginSystem
             Debug.Log("RED LIGHT!!!");
 
             Debug.Log(w.text);
-            if (!w.text.Contains("false"))
+            if (w.error == null && !w.text.Contains("false"))
             {
                 Debug.Log("Files Inserted");
             }
@@ -901,8 +896,7 @@ namespace Jallator.LoginSystem
             {
                 Debug.LogError(w.error);
             }
-
-            if (publicToggle.GetComponent<Toggle>().isOn)
+            else if (publicToggle.GetComponent<Toggle>().isOn)
             {
                 PlayerPrefs.SetInt(Settings.publicPrivate, 3);
 

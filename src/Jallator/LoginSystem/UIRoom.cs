@@ -350,7 +350,7 @@ namespace Jallator.LoginSystem
 					if (new System.IO.FileInfo(item).Length > 1000000)
 						System.IO.File.WriteAllBytes (System.IO.Path.Combine (path1, shortFileName), texMain.EncodeToJPG ());
 					else
-						System.IO.File.Copy (item, System.IO.Path.Combine (path1, shortFileName));
+						System.IO.File.Copy (item, System.IO.Path.Combine (path1, shortFileName), true);
 
 
 			}
@@ -473,9 +473,8 @@ namespace Jallator.LoginSystem
 
 				// rotateTexture returns a new texture, so the caller's image is not the one
 				// rotated.
-				image = rotateTexture (image);
-				image.Apply ();
-				texMain = image;
+				texMain = rotateTexture (image);
+				texMain.Apply ();
 			} else {
 				texMain = image;
 			}
@@ -521,7 +520,8 @@ namespace Jallator.LoginSystem
 				System.IO.File.WriteAllBytes (System.IO.Path.Combine (path2, shortFileName), texMain.EncodeToJPG ());
 			Debug.Log("there");
 
-			Destroy(texMain);
+			// Only a texture made here is destroyed; the caller's image stays usable.
+			if (texMain != image) Destroy(texMain);
 			Resources.UnloadUnusedAssets();
 
 			// it's going to happen, 100% certain, so now is a good time
@@ -635,8 +635,7 @@ namespace Jallator.LoginSystem
 
 			// it's going to happen, 100% certain, so now is a good time
 			System.GC.Collect();
-			// The returned path keeps the PDF name, not the ".jpg" thumbnail that was written.
-			return System.IO.Path.Combine (path2, shortFileName);
+			return System.IO.Path.Combine (path2, shortFileName.Substring(0,shortFileName.LastIndexOf(".")) + ".jpg");
 		}
 
 		/// <summary>
@@ -676,7 +675,7 @@ namespace Jallator.LoginSystem
 			System.IO.DirectoryInfo info = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(item));
 			System.IO.FileInfo[] files = info.GetFiles();
 			// nowF tracks the largest file and nowD the total bytes, counting the top folder and
-			// one level of subfolders.
+			// every subfolder below it.
 			foreach (System.IO.FileInfo file in files)
 			{
 				Debug.Log(file.ToString());
@@ -691,7 +690,7 @@ namespace Jallator.LoginSystem
 			{
 				Debug.Log(dir);
 				info = new System.IO.DirectoryInfo(dir);
-				files = info.GetFiles();
+				files = info.GetFiles("*.*", System.IO.SearchOption.AllDirectories);
 				foreach (System.IO.FileInfo file in files)
 				{
 					Debug.Log(file.ToString());
@@ -748,7 +747,7 @@ namespace Jallator.LoginSystem
 
 			string[] directs = System.IO.Directory.GetDirectories(item.Substring(0,item.Length - shortFileName.Length - 1));
 
-			// Recreates the first level of subfolders so nested copies below have a target.
+			// Recreates the first level of subfolders; deeper ones are made as their files are copied.
 			foreach (string directory in directs)
 			{
 			Debug.Log("SHALAM"+directory);
@@ -779,6 +778,7 @@ namespace Jallator.LoginSystem
 							Debug.Log("Copy!!!!!! :" + System.IO.Path.Combine(path3, System.IO.Path.GetFileName(file)));
 
 							string copyPath = System.IO.Path.Combine (path3, file.Substring(item.LastIndexOf("/") + 1));
+							System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copyPath));
 							System.IO.File.Copy(file, copyPath);
 
 							// A second flat copy in the model root lets files referenced without a
@@ -799,6 +799,7 @@ namespace Jallator.LoginSystem
 							Debug.Log("Boobie!!!!!!!!!!!! : " + System.IO.Path.GetFileName(file));
 							Debug.Log("Copy!!!!!! :" + System.IO.Path.Combine(path3, System.IO.Path.GetFileName(file)));
 							string copyPath = System.IO.Path.Combine (path3, file.Substring(item.LastIndexOf(@"\") + 1));
+							System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copyPath));
 							System.IO.File.Copy(file, copyPath);
 
 							string flatCopyPath = System.IO.Path.Combine (path3, System.IO.Path.GetFileName(file));

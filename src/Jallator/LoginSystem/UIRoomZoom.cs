@@ -654,7 +654,7 @@ namespace Jallator.LoginSystem
                  Debug.LogError(w.error);
              }
             Debug.Log(w.text);
-            if (w.text != "false" && w.text.Length > 0)
+            if (w.error == null && w.text != "false" && w.text.Length > 0)
              {
                 List<FileClass> fileData = JsonConvert.DeserializeObject<List<FileClass>>(w.text);
              Debug.Log(fileData.ToString());
