@@ -95,6 +95,10 @@ public class LaunchLobby : MonoBehaviour {
 		if (!PhotonNetwork.connectedAndReady) {
 
 			ConnectToPhoton();
+			// A failed connection has shown the room card again, so nothing is joined.
+			if (connectFailed) {
+				return;
+			}
 		}
 
 		PlayerPrefs.SetString ("joining", "true");

@@ -81,8 +81,12 @@ namespace Game.Tests
 			Settle(20);
 			Assert.False(PhotonNetwork.connected);
 			s.Card.Close();
+			int visits = Db.Activities.Count;
 			launch.Launcher();
 			Assert.True(Shown(s.Card));
+			// The try that fails at once records no visit.
+			Settle();
+			Assert.Equal(visits, Db.Activities.Count);
 		}
 
 		[Fact]

@@ -16,6 +16,9 @@ namespace Game.Tests
 		public void FreshStartLandsOnTheEmailScreen()
 		{
 			FirstScene s = Start();
+			// With no saved login the screen shows at once, with no login sent.
+			EngineLoop.Step();
+			Assert.True(Shown(s.First));
 			Settle();
 			Assert.True(Shown(s.First));
 			Assert.False(Shown(s.Password) || Shown(s.ChooseRoom));

@@ -38,6 +38,11 @@ namespace Game.Tests
 			FirstScene s = LoggedIn(db => { }, out me);
 			Assert.True(s.ChooseRoom.noResults.activeSelf);
 			Assert.Empty(SceneBuilder.Rooms());
+			// A room list the server fails on shows the same, and lets go of the wait window.
+			Db.Permissions.Add(null);
+			s.ChooseRoom.refreshRooms();
+			Settle();
+			Assert.True(Shown(s.ChooseRoom) && !Shown(s.Wait) && s.ChooseRoom.noResults.activeSelf);
 		}
 
 		[Fact]

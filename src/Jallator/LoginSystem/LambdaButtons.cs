@@ -199,6 +199,7 @@ namespace Jallator.LoginSystem
 						// WebException, which ends AddButton before any later thumbnail is
 						// handled.
 						localFilePath.DownloadFile (firstImageToDownloadScreenCap, firstImageToDownload);
+						localFilePath.Dispose ();
 					}
 					newSprite = IMG2Sprite.instance.LoadNewSprite (firstImageToDownload, 200.0f);
 					newButton.transform.FindDeepChild ("Room Preview Image").GetComponent<Image> ().sprite = newSprite;
@@ -242,6 +243,7 @@ namespace Jallator.LoginSystem
 						Debug.Log ("downloading :" + secondImageToDownloadScreenCap + " to " + secondImageToDownload);
 						System.Net.WebClient localFilePath = new System.Net.WebClient ();
 						localFilePath.DownloadFile (secondImageToDownloadScreenCap, secondImageToDownload);
+						localFilePath.Dispose ();
 					}
 
 					newSprite = IMG2Sprite.instance.LoadNewSprite (secondImageToDownload, 200.0f);
@@ -290,6 +292,7 @@ namespace Jallator.LoginSystem
 						Debug.Log ("downloading :" + thirdImageToDownloadScreenCap + " to " + thirdImageToDownload);
 						System.Net.WebClient localFilePath = new System.Net.WebClient ();
 						localFilePath.DownloadFile (thirdImageToDownloadScreenCap, thirdImageToDownload);
+						localFilePath.Dispose ();
 					}
 					newSprite = IMG2Sprite.instance.LoadNewSprite (thirdImageToDownload, 200.0f);
 				}

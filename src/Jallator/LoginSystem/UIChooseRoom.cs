@@ -133,9 +133,9 @@ namespace Jallator.LoginSystem {
 			}
             Debug.Log (w.text);
 
-            // Rooms are shown for any non-empty reply other than "false"; an empty reply shows the
-            // no-results object.
-            if ((w.text != "false" && w.text.Length > 0) || w.text == null) {
+            // Rooms are shown for any non-empty reply other than "false"; an empty reply or a
+            // failed request shows the no-results object.
+            if (w.error == null && ((w.text != "false" && w.text.Length > 0) || w.text == null)) {
                 noResults.SetActive(false);
             List<RoomsClass> roomGotten = JsonConvert.DeserializeObject<List<RoomsClass>>(w.text);
             Debug.Log (roomGotten.ToString ());

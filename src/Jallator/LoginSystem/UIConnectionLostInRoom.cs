@@ -65,6 +65,7 @@ namespace Jallator.LoginSystem
                 roomIn = PlayerPrefs.GetString (LoginSystem.Settings.roomIDToJoin);
                 frame = 0;
                 Debug.Log ("About to try to enter room");
+                StopAllCoroutines ();
                 StartCoroutine (WaitForConnect ());
             }
         }
@@ -78,6 +79,7 @@ namespace Jallator.LoginSystem
             // Close never run.
             yield return new WaitUntil (() => PhotonNetwork.connectedAndReady);
             myLobbyLauncher.LauncherReconnect ();
+            attempts = 0;
             Debug.Log ("hello World");
             Close ();
         }

@@ -102,6 +102,7 @@ namespace Jallator.LoginSystem
 			WWWForm newForm = new WWWForm();
 			newForm.AddField("password", password);
 			newForm.AddField("nickname", nickname);
+			newForm.AddField("passcode", passcode);
 			newForm.AddField("accountID", PlayerPrefs.GetInt(LoginSystem.Settings.accountID));
 			newForm.AddField("username", PlayerPrefs.GetString(LoginSystem.Settings.accountKey));
 

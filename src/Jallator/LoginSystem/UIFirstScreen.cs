@@ -59,7 +59,7 @@ namespace Jallator.LoginSystem
 			#endif
 
 			Debug.Log(PlayerPrefs.GetString(LoginSystem.Settings.accountKey));
-			if (PlayerPrefs.GetString (LoginSystem.Settings.accountKey) != null && PlayerPrefs.GetString (LoginSystem.Settings.password) != null) {
+			if (!string.IsNullOrEmpty (PlayerPrefs.GetString (LoginSystem.Settings.accountKey)) && !string.IsNullOrEmpty (PlayerPrefs.GetString (LoginSystem.Settings.password))) {
 				LoginSystem.LoginAccount (PlayerPrefs.GetString (LoginSystem.Settings.accountKey), PlayerPrefs.GetString (LoginSystem.Settings.password));
 			} else {
 				Show ();
