@@ -45,6 +45,13 @@ namespace Game.Tests
 			Assert.Equal("roomspecific", PlayerPrefs.GetString("returnWindowEditGroup"));
 			s.Guests.LoginCancelGuest();
 			Assert.True(Shown(s.Card) && !Shown(s.Guests));
+			// A contact list the server fails on lists nobody; the groups still load and the wait window closes.
+			Db.Permissions.Add(null);
+			s.Card.LoginInviteWindow();
+			Settle();
+			Assert.True(Shown(s.Guests) && !Shown(s.Wait));
+			Assert.Same(s.Guests.ParentPanel, Groups().Single().transform.parent);
+			Assert.Empty(GameObject.FindGameObjectsWithTag("Temporary Contact Button"));
 		}
 
 		[Fact]

@@ -37,6 +37,7 @@ namespace Jallator.LoginSystem
             if (w.error != null)
             {
                 Debug.LogError(w.error);
+                yield break;
             }
 
             Debug.Log("Hello2");

@@ -97,7 +97,7 @@ namespace Jallator.LoginSystem
 		}
 
 		/// <summary>
-		/// Sends the same Text as both email and nickname.
+		/// Sends the typed address as both email and nickname.
 		/// </summary>
 		public IEnumerator AddGuestWithEmail()//ADD GUEST
 		{
@@ -107,8 +107,8 @@ namespace Jallator.LoginSystem
 			newForm.AddField("hostID", PlayerPrefs.GetInt(LoginSystem.Settings.accountID));
 			newForm.AddField("hostName", PlayerPrefs.GetString(LoginSystem.Settings.accountKey));
 			newForm.AddField("roomID", PlayerPrefs.GetInt(LoginSystem.Settings.roomID));
-			newForm.AddField("email", emailText.text);
-			newForm.AddField("nickname", emailText.text);
+			newForm.AddField("email", emailToAdd.text);
+			newForm.AddField("nickname", emailToAdd.text);
 
 
 			WWW w = new WWW(LoginSystem.Settings.serverAddress + "/" + LoginSystem.Settings.invitePublicPHP, newForm);

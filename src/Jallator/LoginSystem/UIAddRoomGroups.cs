@@ -26,6 +26,10 @@ namespace Jallator.LoginSystem
         public override void Show()
         {
             base.Show();
+            foreach (Transform row in mainPanel)
+            {
+                Destroy(row.gameObject);
+            }
             mainPanel.DetachChildren();
             StartCoroutine(GetGroups());
         }
@@ -43,7 +47,7 @@ namespace Jallator.LoginSystem
             {
                 UnityEngine.Debug.LogError(w.error);
             }
-            if (w.text != "false")
+            if (w.error == null && w.text != "false")
             {
                 List<GroupClass> ret_list = JsonConvert.DeserializeObject<List<GroupClass>>(w.text);
                 int index = 0;

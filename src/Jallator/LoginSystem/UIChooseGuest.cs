@@ -162,8 +162,7 @@ namespace Jallator.LoginSystem
             nameLabel.text = groupToAdd.GroupName;
             myGroup.myGroup = groupToAdd;
             Button myButton = goButton.GetComponent<Button> ();
-            // Group buttons get no tag, so deleteLastList does not find them; they only leave the
-            // panel through DetachChildren.
+            // Group buttons get no tag; deleteLastList destroys them with the rest of the panel.
             myButton.onClick.AddListener (() => {
                     SetGroup (groupToAdd);
                 });
@@ -260,6 +259,9 @@ namespace Jallator.LoginSystem
                         Destroy(file);
                     }
                 }
+            foreach (Transform row in ParentPanel) {
+                Destroy (row.gameObject);
+            }
             ParentPanel.DetachChildren ();
         }
 
@@ -374,7 +376,7 @@ namespace Jallator.LoginSystem
                 yield return new WaitForEndOfFrame ();
             }
             
-            // An error is only logged; processing goes on with whatever text came back.
+            // An error is only logged, and nothing is listed.
             if (w.error != null)
 			{
 				Debug.LogError (w.error);
@@ -384,7 +386,7 @@ namespace Jallator.LoginSystem
 			Debug.Log (w.text);
             // The server answers the literal "false" when there is nothing to list; any other text
             // must be a JSON array of contacts or deserialization throws.
-            if (w.text != "false") {
+            if (w.error == null && w.text != "false") {
             List<ContactClass> roomInvitesGot = JsonConvert.DeserializeObject<List<ContactClass>>(w.text);
             GetContacts(roomInvitesGot);
             }
@@ -414,8 +416,9 @@ namespace Jallator.LoginSystem
 				Debug.LogError (w.error);
 			}
 
-            // Like the contact list, "false" means no groups; anything else must be a JSON array.
-            if (w.text != "false") {
+            // Like the contact list, "false" or an error means no groups; anything else must be a
+            // JSON array.
+            if (w.error == null && w.text != "false") {
                 List<GroupClass> roomGroupsInvited = JsonConvert.DeserializeObject<List<GroupClass>>(w.text);
                 GetGroups(roomGroupsInvited);
             }

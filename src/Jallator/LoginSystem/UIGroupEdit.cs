@@ -75,7 +75,7 @@ namespace Jallator.LoginSystem
             {
                 UnityEngine.Debug.LogError(w.error);
             }
-            if (w.text != "false")
+            if (w.error == null && w.text != "false")
             {
                 int index = 0;
                 List<GroupContactClass> allContacts = JsonConvert.DeserializeObject<List<GroupContactClass>>(w.text);

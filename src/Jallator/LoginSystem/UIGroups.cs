@@ -27,6 +27,10 @@ namespace Jallator.LoginSystem
             base.Show();
             PlayerPrefs.SetString(LoginSystem.Settings.returnWindowEditGroup, "groups");
             PlayerPrefs.SetInt(LoginSystem.Settings.currentGroupID, 0);
+            foreach (Transform row in mainPanel)
+            {
+                Destroy(row.gameObject);
+            }
             mainPanel.DetachChildren();
             StartCoroutine(GetGroups());
         }
@@ -44,7 +48,7 @@ namespace Jallator.LoginSystem
             {
                 UnityEngine.Debug.LogError(w.error);
             }
-            if (w.text != "false")
+            if (w.error == null && w.text != "false")
             {
                 List<GroupClass> ret_list = JsonConvert.DeserializeObject <List<GroupClass>>(w.text);
                 int index = 0;
@@ -105,7 +109,7 @@ namespace Jallator.LoginSystem
             {
                 UnityEngine.Debug.LogError(w.error);
             }
-            if (w.text != "false")
+            if (w.error == null && w.text != "false")
             {
                 List<GroupClass> ret_list = JsonConvert.DeserializeObject<List<GroupClass>>(w.text);
                 foreach (GroupClass group in ret_list)

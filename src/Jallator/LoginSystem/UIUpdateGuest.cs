@@ -146,11 +146,12 @@ namespace Jallator.LoginSystem
             {
                 yield return new WaitForEndOfFrame();
             }
-            // An error is only logged. The window still closes and chooseGuestWindow opens either
-            // way.
+            // On an error the window stays open, so the change is not shown as made.
             if (w.error != null)
             {
                 Debug.LogError(w.error); //  errors have an error property
+                w.Dispose();
+                yield break;
             }
             
             Debug.Log(w.text.ToString());
