@@ -56,6 +56,7 @@ namespace Game.Tests
 		}
 
 		static BlockPanelData[] Panels(GameObject list) { return list.GetComponentsInChildren<BlockPanelData>(); }
+		static int Made() { return UnityEngine.Object.FindObjectsOfType<BlockPanelData>().Count(p => p.name == "Block Panel(Clone)"); }
 		static string Text(BlockPanelData panel, string part) { return panel.transform.Find(part).GetComponent<Text>().text; }
 		static Color Icon(BlockPanelData panel, string button) { return panel.transform.Find(button).GetComponentInChildren<Image>().color; }
 
@@ -88,6 +89,14 @@ namespace Game.Tests
 			Assert.All(Panels(met.myLambdaBlockGuests.scrollSubPanel), p => Assert.Equal(Text(p, "PlayerNameText"), p.thisPanelActivity.Single().NickNameThen));
 			BlockPanelData fresh = Panels(met.myLambdaBlockGuests.scrollSubPanel).Single(p => Text(p, "PlayerNameText") == "Carl");
 			Assert.Equal(new[] { me.id, carl.id, 1, 1, 1 }, new[] { fresh.theRelationship.Player1, fresh.theRelationship.Player2, fresh.theRelationship.BlockOnGreet, fresh.theRelationship.BlockFromHostedRooms, fresh.theRelationship.BlockFromOwnedRooms });
+			// Carl, once called Bob too, in a room whose name holds "false": still a panel each, and the old panels are gone.
+			Activity carlsVisit = Db.Activities.Single(a => a.AttendeeID == carl.id);
+			carlsVisit.NickNameThen = "Bob";
+			carlsVisit.RoomNameThen = "false start";
+			met.Show();
+			Settle();
+			Assert.Equal(new[] { "Bob", "Bob" }, Panels(met.myLambdaBlockGuests.scrollSubPanel).Select(p => Text(p, "PlayerNameText")));
+			Assert.Equal(2, Made());
 		}
 
 		[Fact]
@@ -99,6 +108,12 @@ namespace Game.Tests
 			BlockPanelData panel = Panels(visitors.myLambdaBlockGuests.scrollSubPanel).Single();
 			Assert.Equal("Bob", Text(panel, "PlayerNameText"));
 			Assert.Equal("Last Visit In: Lab", Text(panel, "LastRoomName"));
+			// A room name holding "false" is still listed, and the refreshed list leaves no old panel behind.
+			Db.Activities.Single(a => a.AttendeeID == bob.id && a.RoomID == lab.ID).RoomNameThen = "false start";
+			visitors.Show();
+			Settle();
+			Assert.Equal("Last Visit In: false start", Text(Panels(visitors.myLambdaBlockGuests.scrollSubPanel).Single(), "LastRoomName"));
+			Assert.Equal(1, Made());
 		}
 
 		[Fact]

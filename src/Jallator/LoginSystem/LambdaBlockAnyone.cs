@@ -63,9 +63,10 @@ namespace Jallator.LoginSystem
                 {
                     Debug.LogError(w.error);
                 }
-                else if (w.text.Contains("false"))
+                else if (w.text == "false")
                 {
                     Debug.Log(w.text);
+                    foreach (Transform row in scrollSubPanel.transform) Destroy(row.gameObject);
                     scrollSubPanel.transform.DetachChildren();
                 }
                 else
@@ -81,7 +82,7 @@ namespace Jallator.LoginSystem
                     foreach (ME3Player thePlayer in playerList)
                     {
 
-                        if (!theNickNameList.Contains(thePlayer.nickname))
+                        if (!theIntIDList.Contains(thePlayer.id))
                         {
                             if (!theIntIDList.Contains(thePlayer.id))
                             {
@@ -107,13 +108,14 @@ namespace Jallator.LoginSystem
                     StartCoroutine(getPermissionsFromLongString(playerList,theNickNameList, theIDList, theIntIDList));
                 }
             }
-            else { scrollSubPanel.transform.DetachChildren(); Debug.Log("NO USER FOUND"); }
+            else { foreach (Transform row in scrollSubPanel.transform) Destroy(row.gameObject); scrollSubPanel.transform.DetachChildren(); Debug.Log("NO USER FOUND"); }
         }
         public IEnumerator getPermissionsFromLongString(List<ME3Player> playerListIn,List<string> theNickNameList, string theIDList,List<int> theIntIDList)
         {
 
             WWWForm newForm = new WWWForm();
             Debug.Log("Stop 0");
+            foreach (Transform row in scrollSubPanel.transform) Destroy(row.gameObject);
             scrollSubPanel.transform.DetachChildren();
             scrollSubPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(0f, (theIntIDList.Count+1) * 90);
             newForm.AddField("user_id", PlayerPrefs.GetInt(Settings.accountID));

@@ -83,11 +83,13 @@ namespace Jallator.LoginSystem
             if (w.error != null)
             {
                 Debug.LogError(w.error);
+                w.Dispose();
                 yield break;
             }
             //if we get back a false response, we need to hide the list
-            if (w.text.Contains("false"))
+            if (w.text == "false")
             {
+                foreach (Transform row in scrollSubPanel.transform) Destroy(row.gameObject);
                 scrollSubPanel.transform.DetachChildren();
                 Debug.Log(w.text);
                 yield break;
@@ -100,10 +102,9 @@ namespace Jallator.LoginSystem
             roomActivityList = JsonConvert.DeserializeObject<List<RoomsActivity>>(w.text);
             foreach (RoomsActivity r in roomActivityList)
             {
-                // A row is skipped if its nickname was already seen, even under a new ID. An ID is
-                // added only once. A name is recorded even when its ID was known, so the two lists
-                // can differ in length.
-                if (!existingNames.Contains(r.NickNameThen))
+                // A row is skipped if its ID was already seen, so each attendee gets one panel even
+                // when two share a nickname.
+                if (!existingIDs.Contains(r.AttendeeID))
                 {
                     if (!existingIDs.Contains(r.AttendeeID))
                     {
@@ -137,6 +138,7 @@ namespace Jallator.LoginSystem
         {
             //delete gameobjects and get rid of old ones
             Debug.Log("Stop 0");
+            foreach (Transform row in scrollSubPanel.transform) Destroy(row.gameObject);
             scrollSubPanel.transform.DetachChildren();
             // Height is one 110-unit row per ID plus one spare row. For example, 3 IDs give 440.
             scrollSubPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(0, ((theIntIDList.Count + 1) * 110));
@@ -227,7 +229,7 @@ namespace Jallator.LoginSystem
                 newPanel.transform.rotation = scrollSubPanel.transform.rotation;
                 newPanel.transform.localPosition = new Vector3(newPanel.transform.localPosition.x, newPanel.transform.localPosition.y, 0);
                 //set images on gameobject
-                if (w.text != "false")
+                if (newPanel.GetComponent<BlockPanelData>().theRelationship != null)
                 {
                     Debug.Log("stop 6");
                     // A value of 2 shows the red denied icon. Any other value shows the green

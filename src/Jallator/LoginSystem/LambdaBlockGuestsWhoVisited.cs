@@ -70,7 +70,7 @@ namespace Jallator.LoginSystem
             {
                 Debug.LogError(w.error);
             }
-            else if (w.text.Contains("false"))
+            else if (w.text == "false")
             {
                 Debug.Log(w.text);
             }
@@ -87,7 +87,7 @@ namespace Jallator.LoginSystem
                 foreach (RoomsActivity theRoomActivity in roomActivityList)
                 {
 
-                    if (!theNickNameList.Contains(theRoomActivity.NickNameThen))
+                    if (!theIntIDList.Contains(theRoomActivity.AttendeeID))
                     {
                         if ( theRoomActivity.AttendeeID != PlayerPrefs.GetInt(Settings.accountID) && !theIntIDList.Contains(theRoomActivity.AttendeeID))
                         {
@@ -117,6 +117,7 @@ namespace Jallator.LoginSystem
             WWWForm newForm = new WWWForm();
           
 			Debug.Log("Stop 0");
+			 foreach (Transform row in scrollSubPanel.transform) Destroy(row.gameObject);
 			 scrollSubPanel.transform.DetachChildren();
 			  scrollSubPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(0f, (theIntIDList.Count+1) * 90);
             newForm.AddField("user_id", PlayerPrefs.GetInt(Settings.accountID));
