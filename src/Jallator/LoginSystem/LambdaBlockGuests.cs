@@ -92,6 +92,7 @@ namespace Jallator.LoginSystem
                 foreach (Transform row in scrollSubPanel.transform) Destroy(row.gameObject);
                 scrollSubPanel.transform.DetachChildren();
                 Debug.Log(w.text);
+                w.Dispose();
                 yield break;
             }
             List<string> existingNames = new List<string>();
@@ -127,6 +128,7 @@ namespace Jallator.LoginSystem
             }
             //create relationships in table if none exist
             StartCoroutine(getPermissionsFromLongString(roomActivityList, existingNames, idList, existingIDs));
+            w.Dispose();
 
         }
 
@@ -156,6 +158,7 @@ namespace Jallator.LoginSystem
             if (w.error != null)
             {
                 Debug.LogError(w.error);
+                w.Dispose();
                 yield break;
             }
             List<PlayerRelationships> playerRelationshipFromTable = new List<PlayerRelationships>();
@@ -271,6 +274,7 @@ namespace Jallator.LoginSystem
                     theScrollBar.value = 1;
                 }
             }
+            w.Dispose();
         }
 
 

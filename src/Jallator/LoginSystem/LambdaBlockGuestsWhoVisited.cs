@@ -109,6 +109,7 @@ namespace Jallator.LoginSystem
                 }
                 StartCoroutine(getPermissionsFromLongString(roomActivityList,theNickNameList, theIDList, theIntIDList));
             }
+            w.Dispose();
         }
         public IEnumerator getPermissionsFromLongString( List<RoomsActivity>theFullActivityList, List<string>  theNickNameList, string theIDList,List<int> theIntIDList)
         {
@@ -224,6 +225,7 @@ namespace Jallator.LoginSystem
 					  
 					  }
 				  }
+            w.Dispose();
         }
 
     }
