@@ -86,8 +86,8 @@ namespace Game.Tests
 			// A locale with a decimal comma still sends the pose with points.
 			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
 			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-			pickup.DropIt();
-			System.Globalization.CultureInfo.CurrentCulture = culture;
+			try { pickup.DropIt(); }
+			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 			Until(() => Db.Files[0].FileInitialized == 1);
 			Assert.Equal("3", Db.Files[0].PositionX);
 			Assert.Equal("1.05", Db.Files[0].ScaleX);

@@ -83,7 +83,7 @@ namespace Jallator.LoginSystem{
                 if (File.Exists(zipWrite) && new FileInfo(zipWrite).Length == 0) {
                     File.Delete(zipWrite);
                 }
-                newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
+                newFTP = LoginSystem.Settings.NewFtpClient();
                 DateTime onlineDate = newFTP.getFileCreatedDateTime(Path.Combine(directoryToRead, "zipfile.zip"));
                 Debug.Log("Zipfile Date " + onlineDate);
                 // The local archive is kept unless the server copy is newer than its last local
@@ -156,7 +156,7 @@ namespace Jallator.LoginSystem{
                         Directory.CreateDirectory(typeFolder);
                     }
                     Debug.Log("I'm downloading again!!!!!!!!!!!!!!!!!!" + fileName);
-                    newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
+                    newFTP = LoginSystem.Settings.NewFtpClient();
                     if (newFTP != null) {
                         newFTP.status = 0;
                     }

@@ -84,19 +84,16 @@ namespace Jallator.LoginSystem
 
                         if (!theIntIDList.Contains(thePlayer.id))
                         {
-                            if (!theIntIDList.Contains(thePlayer.id))
+                            Debug.Log("Added ID : " + thePlayer.id);
+                            theIntIDList.Add(thePlayer.id);
+                            if (theIDList == string.Empty)
                             {
-                                Debug.Log("Added ID : " + thePlayer.id);
-                                theIntIDList.Add(thePlayer.id);
-                                if (theIDList == string.Empty)
-                                {
-                                    theIDList += thePlayer.id.ToString();
+                                theIDList += thePlayer.id.ToString();
 
-                                }
-                                else
-                                {
-                                    theIDList += ", " + thePlayer.id.ToString();
-                                }
+                            }
+                            else
+                            {
+                                theIDList += ", " + thePlayer.id.ToString();
                             }
                             theNickNameList.Add(thePlayer.nickname);
 

@@ -107,22 +107,19 @@ namespace Jallator.LoginSystem
                 // when two share a nickname.
                 if (!existingIDs.Contains(r.AttendeeID))
                 {
-                    if (!existingIDs.Contains(r.AttendeeID))
+
+                    Debug.Log("Added ID : " + r.AttendeeID);
+                    existingIDs.Add(r.AttendeeID);
+                    // Builds a comma list. IDs 4, 9 and 12 give "4, 9, 12".
+                    if (idList == string.Empty)
                     {
-
-                        Debug.Log("Added ID : " + r.AttendeeID);
-                        existingIDs.Add(r.AttendeeID);
-                        // Builds a comma list. IDs 4, 9 and 12 give "4, 9, 12".
-                        if (idList == string.Empty)
-                        {
-                            idList += r.AttendeeID.ToString();
-                        }
-                        else
-                        {
-                            idList += ", " + r.AttendeeID.ToString();
-                        }
-
+                        idList += r.AttendeeID.ToString();
                     }
+                    else
+                    {
+                        idList += ", " + r.AttendeeID.ToString();
+                    }
+
                     existingNames.Add(r.NickNameThen);
                 }
             }

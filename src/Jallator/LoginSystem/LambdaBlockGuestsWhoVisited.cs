@@ -89,7 +89,7 @@ namespace Jallator.LoginSystem
 
                     if (!theIntIDList.Contains(theRoomActivity.AttendeeID))
                     {
-                        if ( theRoomActivity.AttendeeID != PlayerPrefs.GetInt(Settings.accountID) && !theIntIDList.Contains(theRoomActivity.AttendeeID))
+                        if ( theRoomActivity.AttendeeID != PlayerPrefs.GetInt(Settings.accountID))
                         {
                             Debug.Log("Added ID : " + theRoomActivity.AttendeeID);
                             theIntIDList.Add(theRoomActivity.AttendeeID);

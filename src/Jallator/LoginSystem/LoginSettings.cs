@@ -18,7 +18,14 @@ namespace Jallator.LoginSystem
 		public string ftpAddress = "ftp://127.0.0.1";
 		public string ftpUser = "uploader";
 		public string ftpPassword = string.Empty;
-		public ftp ftpClient = new ftp("ftp://127.0.0.1", "uploader", string.Empty);
+		public ftp ftpClient;
+
+		public LoginSettings() { ftpClient = NewFtpClient(); }
+
+		/// <summary>
+		/// A client of its own, logged in with the address, user and password above.
+		/// </summary>
+		public ftp NewFtpClient() { return new ftp(ftpAddress, ftpUser, ftpPassword); }
 
 		[Header("PlayerPrefs keys")]
 		public string accountID = "accountID";

@@ -303,7 +303,7 @@ namespace Jallator.LoginSystem
 
             string directoryToRead = Path.Combine(Settings.uploadLocation, PlayerPrefs.GetInt(Settings.roomID).ToString() + "/");
             directoryToRead = Path.Combine(directoryToRead, Settings.objLocal);
-            newFTP = new global::ftp(Settings.ftpAddress, Settings.ftpUser, Settings.ftpPassword);
+            newFTP = Settings.NewFtpClient();
 
             if (PlayerPrefs.GetString("OBJs") == "Not Started")
             {
@@ -349,7 +349,7 @@ namespace Jallator.LoginSystem
                 {
                     if (onlineDate != new DateTime(2008, 3, 28))
                     {
-                        newFTP = new global::ftp(Settings.ftpAddress, Settings.ftpUser, Settings.ftpPassword);
+                        newFTP = Settings.NewFtpClient();
                         if (newFTP != null)
                         {
                             newFTP.status = 0;
@@ -527,7 +527,7 @@ namespace Jallator.LoginSystem
                             if (!File.Exists(Path.Combine(subDirectoryFull, fileName)))
                             {
                                 Debug.Log("I'm downloading again!!!!!!!!!!!!!!!!!!");
-                                global::ftp newFTP = new global::ftp(Settings.ftpAddress, Settings.ftpUser, Settings.ftpPassword);
+                                global::ftp newFTP = Settings.NewFtpClient();
 
                                 string filenameNew = Path.Combine(subDirectoryFull, fileName);
 

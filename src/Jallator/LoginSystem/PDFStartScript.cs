@@ -77,7 +77,7 @@ namespace Jallator.LoginSystem
             directoryToWrite = Path.Combine(directoryToWrite, Settings.pdfsLocal);
             var directoryToRead = Path.Combine(Settings.uploadLocation, PlayerPrefs.GetInt(Settings.roomID).ToString() + "/");
             directoryToRead = Path.Combine(directoryToRead, Settings.pdfsLocal);
-            newFTP = new ftp(Settings.ftpAddress, Settings.ftpUser, Settings.ftpPassword);
+            newFTP = Settings.NewFtpClient();
             // The PlayerPrefs "PDFs" flag is shared by every panel. Only the panel that finds "Not
             // Started" fetches the archive, and the others wait below while it reads
             // "Downloading". With any other value there is no fetch and no wait.
@@ -108,7 +108,7 @@ namespace Jallator.LoginSystem
                 }
                 if (!File.Exists(zipWrite) && (onlineDate) != new DateTime(2008, 3, 28))
                 {
-                    newFTP = new ftp(Settings.ftpAddress, Settings.ftpUser, Settings.ftpPassword);
+                    newFTP = Settings.NewFtpClient();
                     if (newFTP != null) { newFTP.status = 0; }
                     newFTP.download(Path.Combine(directoryToRead, "zipfile.zip"), zipWrite);
                     // Polls once per frame until status reaches 3, showing progress on both faces.

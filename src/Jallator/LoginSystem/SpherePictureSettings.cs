@@ -56,7 +56,7 @@ namespace Jallator.LoginSystem
             directoryToWrite = Path.Combine(directoryToWrite, LoginSystem.Settings.photos360MonoLocal);
             string directoryToRead = Path.Combine(LoginSystem.Settings.uploadLocation, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString() + "/");
             directoryToRead = Path.Combine(directoryToRead, LoginSystem.Settings.photos360MonoLocal);
-            newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
+            newFTP = LoginSystem.Settings.NewFtpClient();
             
 
             // The "Photos360" PlayerPrefs value is shared by every sphere on this device. Only the

@@ -383,7 +383,7 @@ namespace Jallator.LoginSystem
                 {
                     File.Delete(zipWrite);
                 }
-                ftp newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
+                ftp newFTP = LoginSystem.Settings.NewFtpClient();
 
                 DateTime onlineDate = newFTP.getFileCreatedDateTime(Path.Combine(directoryToRead, "zipfile.zip"));
 
@@ -426,7 +426,7 @@ namespace Jallator.LoginSystem
         }
         public IEnumerator downloadSphereZip()
         {
-            ftp newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
+            ftp newFTP = LoginSystem.Settings.NewFtpClient();
             string directoryToWrite = Path.Combine((Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID)
                .ToString()) + "/"), LoginSystem.Settings.photos360MonoLocal);
             string directoryToRead = Path.Combine((Path.Combine(LoginSystem.Settings.uploadLocation, PlayerPrefs.GetInt(LoginSystem.Settings.roomID)
@@ -486,7 +486,7 @@ namespace Jallator.LoginSystem
         }
 		public IEnumerator downloadPDFZip()
 		{
-            ftp newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
+            ftp newFTP = LoginSystem.Settings.NewFtpClient();
             string directoryToWrite = Path.Combine((Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID)
                .ToString()) + "/"), LoginSystem.Settings.pdfsLocal);
             string directoryToRead = Path.Combine((Path.Combine(LoginSystem.Settings.uploadLocation, PlayerPrefs.GetInt(LoginSystem.Settings.roomID)
@@ -516,7 +516,7 @@ namespace Jallator.LoginSystem
                 }
                 if (!File.Exists(zipWrite) && onlineDate != new DateTime(2008, 3, 28))
 				{
-					newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
+					newFTP = LoginSystem.Settings.NewFtpClient();
 
 
                     if (newFTP != null)
@@ -545,7 +545,7 @@ namespace Jallator.LoginSystem
 		}
 		public IEnumerator downloadOBJZip()
 		{
-            ftp newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
+            ftp newFTP = LoginSystem.Settings.NewFtpClient();
             string directoryToWrite = Path.Combine((Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID)
                .ToString())), LoginSystem.Settings.objLocal);
             string directoryToRead = Path.Combine((Path.Combine(LoginSystem.Settings.uploadLocation, PlayerPrefs.GetInt(LoginSystem.Settings.roomID)
@@ -575,7 +575,7 @@ namespace Jallator.LoginSystem
                 }
                 if (!File.Exists(zipWrite) && onlineDate != new DateTime(2008, 3, 28))
 				{
-					newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
+					newFTP = LoginSystem.Settings.NewFtpClient();
 
 
                     if (newFTP != null)
@@ -701,7 +701,7 @@ namespace Jallator.LoginSystem
                     {
                         Debug.Log("downloading :" + directoryToSearch + file.ThumbnailFilename);
 
-                        ftp newFTP = new ftp(LoginSystem.Settings.ftpAddress, LoginSystem.Settings.ftpUser, LoginSystem.Settings.ftpPassword);
+                        ftp newFTP = LoginSystem.Settings.NewFtpClient();
 
 
                         newFTP.status = 0;
