@@ -290,8 +290,7 @@ namespace Jallator.LoginSystem{
                 stream.SendNext(this.holderID);
 
             } else {
-                var temP = this.mySourceFile;
-                var tempF = this.fileID;
+                var previousSourceFile = this.mySourceFile;
                 this.mySourceFile = (string)stream.ReceiveNext();
                 this.fileID = (int)stream.ReceiveNext();
                 this.PageNumber = (int)stream.ReceiveNext();
@@ -306,9 +305,8 @@ namespace Jallator.LoginSystem{
                 this.ScaleZ = (float)stream.ReceiveNext();
                 this.FileDescription = (string)stream.ReceiveNext();
                 this.FileInitialized = (int)stream.ReceiveNext();
-                bool temppick = this.pickedUp;
+                bool wasPickedUp = this.pickedUp;
                 this.pickedUp = (bool)stream.ReceiveNext();
-                var temphold = this.holderID;
                 this.holderID = (int)stream.ReceiveNext();
                 // On pickup, the panel is put under a new empty object that is a child of the
                 // holder, so it follows the holder. Until the holder is in the scene, each update
@@ -323,13 +321,13 @@ namespace Jallator.LoginSystem{
                 }
                 // On drop, the panel is detached but keeps its world position, and the empty
                 // object is destroyed.
-                if (!pickedUp && temppick) {
+                if (!pickedUp && wasPickedUp) {
                     Vector3 temppos = this.transform.position;
                     this.transform.SetParent(null);
                     this.transform.position = temppos;
                     if (carrier != null) Destroy(carrier);
                 }
-                if (temP == mySourceFile){
+                if (previousSourceFile == mySourceFile){
                     Debug.Log("nothing changed");
                 } else {
                     Debug.Log("WE MADE IT!! " + mySourceFile);

@@ -279,7 +279,6 @@ namespace Jallator.LoginSystem
                 RotationY = this.transform.eulerAngles.y;
                 RotationZ = this.transform.eulerAngles.z;
                 ScaleX = this.transform.localScale.x;
-                ScaleX = this.transform.localScale.x;
                 ScaleY = this.transform.localScale.y;
                 ScaleZ = this.transform.localScale.z;
             }
@@ -314,11 +313,6 @@ namespace Jallator.LoginSystem
                 {
 
                 string zipWrite = Path.Combine(directoryToWrite, "zipfile.zip");
-                if (File.Exists(zipWrite))
-                {
-                    if (new System.IO.FileInfo(zipWrite).Length == 0)
-                        File.Delete(zipWrite);
-                }
                 if (File.Exists(zipWrite))
                 {
                     if (new System.IO.FileInfo(zipWrite).Length == 0)
@@ -581,9 +575,8 @@ namespace Jallator.LoginSystem
             }
             else
             {
-                string tempSourceFileName = mySourceFile;
-                bool temppickedUp = pickedUp;
-                int tempholderID = holderID;
+                string previousSourceFile = mySourceFile;
+                bool wasPickedUp = pickedUp;
                 mySourceFile = (string)stream.ReceiveNext();
                 fileID = (int)stream.ReceiveNext();
                 PageNumber = (int)stream.ReceiveNext();
@@ -611,13 +604,13 @@ namespace Jallator.LoginSystem
                         this.transform.SetParent(carrier.transform);
                     }
                 }
-                if (!pickedUp && (temppickedUp))
+                if (!pickedUp && wasPickedUp)
                 {
                     this.transform.SetParent(null);
                     if (carrier != null) Destroy(carrier);
                 }
 
-                if (tempSourceFileName == mySourceFile)
+                if (previousSourceFile == mySourceFile)
                 {
                     Debug.Log("nothing changed");
                 }

@@ -318,13 +318,13 @@ namespace Jallator.LoginSystem
             }
             else
             {
-                var aaa = mySourceFile;
+                var previousSourceFile = mySourceFile;
                 mySourceFile = (string)stream.ReceiveNext();
                 fileID = (int)stream.ReceiveNext();
                 PageNumber = (int)stream.ReceiveNext();
                 // The previous value is kept so that pick-up and release can be detected after the
                 // overwrite.
-                bool ce = pickedUp;
+                bool wasPickedUp = pickedUp;
                 PositionX = (float)stream.ReceiveNext();
                 PositionY = (float)stream.ReceiveNext();
                 PositionZ = (float)stream.ReceiveNext();
@@ -352,14 +352,14 @@ namespace Jallator.LoginSystem
                 }
                 // On release, the position and rotation come from the last synced values. Scale is
                 // not reapplied, and the empty parent is destroyed.
-                if (!pickedUp && ce)
+                if (!pickedUp && wasPickedUp)
                 {
                     transform.SetParent(null);
                     if (carrier != null) Destroy(carrier);
                     transform.position = new Vector3(PositionX, PositionY, PositionZ);
                     transform.eulerAngles = new Vector3(RotationX, RotationY, RotationZ);
                 }
-                if (aaa == mySourceFile)
+                if (previousSourceFile == mySourceFile)
                 {
                     Debug.Log("nothing changed");
                 }

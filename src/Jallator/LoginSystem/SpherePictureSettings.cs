@@ -211,7 +211,6 @@ namespace Jallator.LoginSystem
                 this.RotationY = this.transform.eulerAngles.y;
                 this.RotationZ = this.transform.eulerAngles.z;
                 this.ScaleX = this.transform.localScale.x;
-                this.ScaleX = this.transform.localScale.x;
                 this.ScaleY = this.transform.localScale.y;
                 this.ScaleZ = this.transform.localScale.z;
             }
@@ -273,10 +272,7 @@ namespace Jallator.LoginSystem
 
 				// The old values are kept so that pickup and drop react only to a change, not to
 				// every update.
-				string prevSource = mySourceFile;
-				int prevFileID = fileID;
-                bool prevPickup = pickedUp;
-                int prevHolder = holderID;
+                bool wasPickedUp = pickedUp;
 
                 this.mySourceFile = (string)stream.ReceiveNext();
                 this.fileID = (int)stream.ReceiveNext();
@@ -308,7 +304,7 @@ namespace Jallator.LoginSystem
                 }
 
                 // On drop, the sphere is detached to the scene root and the empty child destroyed.
-                if (pickedUp == false && prevPickup == true) {
+                if (pickedUp == false && wasPickedUp == true) {
                     this.transform.SetParent(null);
                     if (carrier != null) Destroy(carrier);
                 }

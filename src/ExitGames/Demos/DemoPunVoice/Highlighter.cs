@@ -104,13 +104,11 @@ namespace ExitGames.Demos.DemoPunVoice
 			
 			AudioListener.GetOutputData(spectrum, 0);
 			float max = 0.0f;
-			float test = 0.0f;
 			foreach (float f in spectrum) 
 			{
-				test = f;
-				if(test > max)
+				if(f > max)
 				{
-					max = test;
+					max = f;
 				}
 			}
 		}
