@@ -812,12 +812,12 @@ namespace Jallator.LoginSystem
 
                 foreach (string directory in Directory.GetDirectories(serverPrefaceLocal))
                 {
-                    string[] ssad = Settings.ftpClient.directoryListSimple(serverPrefaceServer);
+                    string[] serverEntries = Settings.ftpClient.directoryListSimple(serverPrefaceServer);
                     bool found = false;
-                    foreach (string sd in ssad)
+                    foreach (string serverEntry in serverEntries)
                     {
-                        Debug.Log("asdjkfhaslk : " + sd);
-                        if (sd == Path.GetFileName(directory))
+                        Debug.Log("asdjkfhaslk : " + serverEntry);
+                        if (serverEntry == Path.GetFileName(directory))
                         {
                             found = true;
 
@@ -826,10 +826,10 @@ namespace Jallator.LoginSystem
                     }
                     if (!found)
                     {
-                        string tltl = Path.Combine(serverPrefaceServer, Path.GetFileName(directory));
-                        string FileDIR = Path.Combine(serverPrefaceLocal, Path.GetFileName(tltl));
-                        Debug.Log("New Directory !!!!!!!!!!" + tltl);
-                        Settings.ftpClient.createDirectory(tltl);
+                        string serverSubfolder = Path.Combine(serverPrefaceServer, Path.GetFileName(directory));
+                        string FileDIR = Path.Combine(serverPrefaceLocal, Path.GetFileName(serverSubfolder));
+                        Debug.Log("New Directory !!!!!!!!!!" + serverSubfolder);
+                        Settings.ftpClient.createDirectory(serverSubfolder);
                         foreach (string tempFile in Directory.GetFiles(FileDIR, "*.*", SearchOption.AllDirectories))
                         {
                             if (Path.GetFileName(tempFile).Contains(".") && Path.GetFileName(tempFile) != "." && Path.GetFileName(tempFile) != "..")

@@ -320,27 +320,27 @@ namespace Jallator.LoginSystem
 			if (new System.IO.FileInfo(item).Length > 1000000 && smaller < 1f)
 				TextureScale.Bilinear(texMain, newX, maxSize);
 
-			string path1 = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString() + "/");
+			string typeFolder = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString() + "/");
 
-			path1 = Path.Combine(path1, LoginSystem.Settings.photosLocal);
-			var path2 = Path.Combine(path1, LoginSystem.Settings.thumbNailDirectoryName);
+			typeFolder = Path.Combine(typeFolder, LoginSystem.Settings.photosLocal);
+			var thumbFolder = Path.Combine(typeFolder, LoginSystem.Settings.thumbNailDirectoryName);
 			//place main pic in applications/props/room#/photos/
 			Debug.Log("In REduce Files:  "+item);
-			if (!System.IO.Directory.Exists (path1))
+			if (!System.IO.Directory.Exists (typeFolder))
 			{
-				Debug.Log("creating :"+path1);
-				System.IO.Directory.CreateDirectory(path1);
-				Debug.Log("creating :"+path1);
+				Debug.Log("creating :"+typeFolder);
+				System.IO.Directory.CreateDirectory(typeFolder);
+				Debug.Log("creating :"+typeFolder);
 			}
 			Debug.Log("In REduce Files:  "+item);
 			//place thumbnailpics in applications/props/room#/photos/thumbnail/
-			if (!System.IO.Directory.Exists (path2))
+			if (!System.IO.Directory.Exists (thumbFolder))
 			{
-				System.IO.Directory.CreateDirectory(path2);
-				Debug.Log("creating :" + path2);
+				System.IO.Directory.CreateDirectory(thumbFolder);
+				Debug.Log("creating :" + thumbFolder);
 			}
 
-			if (FileLocked.IsFileLocked (System.IO.Path.Combine (path1, shortFileName))) {
+			if (FileLocked.IsFileLocked (System.IO.Path.Combine (typeFolder, shortFileName))) {
 			}
 			else {
 				Debug.Log(item + " Mips " + texMain.mipmapCount);
@@ -348,9 +348,9 @@ namespace Jallator.LoginSystem
 					// Small files are copied byte for byte, keeping their EXIF; large ones are
 					// re-encoded from the texture.
 					if (new System.IO.FileInfo(item).Length > 1000000)
-						System.IO.File.WriteAllBytes (System.IO.Path.Combine (path1, shortFileName), texMain.EncodeToJPG ());
+						System.IO.File.WriteAllBytes (System.IO.Path.Combine (typeFolder, shortFileName), texMain.EncodeToJPG ());
 					else
-						System.IO.File.Copy (item, System.IO.Path.Combine (path1, shortFileName), true);
+						System.IO.File.Copy (item, System.IO.Path.Combine (typeFolder, shortFileName), true);
 
 
 			}
@@ -361,13 +361,13 @@ namespace Jallator.LoginSystem
 			smaller = (float)thumbSize/(float)texMain.height;
 			newX = (int)((float)texMain.width * smaller);
 			TextureScale.Bilinear(texMain, newX, thumbSize);
-			Debug.Log("here : " + System.IO.Path.Combine(path2, shortFileName));
+			Debug.Log("here : " + System.IO.Path.Combine(thumbFolder, shortFileName));
 			// A locked thumbnail is left as it is and not overwritten.
-			if ((System.IO.File.Exists(System.IO.Path.Combine(path2, shortFileName)))&&(FileLocked.IsFileLocked (System.IO.Path.Combine (path2, shortFileName)))) {
+			if ((System.IO.File.Exists(System.IO.Path.Combine(thumbFolder, shortFileName)))&&(FileLocked.IsFileLocked (System.IO.Path.Combine (thumbFolder, shortFileName)))) {
 				Debug.Log("Blocked");
 			}
 			else
-			System.IO.File.WriteAllBytes (System.IO.Path.Combine (path2, shortFileName), texMain.EncodeToJPG ());
+			System.IO.File.WriteAllBytes (System.IO.Path.Combine (thumbFolder, shortFileName), texMain.EncodeToJPG ());
 			Debug.Log("there");
 
 			Destroy(texMain);
@@ -376,7 +376,7 @@ namespace Jallator.LoginSystem
 
 			// it's going to happen, 100% certain, so now is a good time
 			System.GC.Collect();
-			return System.IO.Path.Combine (path2, shortFileName);
+			return System.IO.Path.Combine (thumbFolder, shortFileName);
 		}
 
 		/// <summary>
@@ -405,39 +405,39 @@ namespace Jallator.LoginSystem
 			if (texMain.mipmapCount > 10 &&  smaller < 1f)
 				TextureScale.Bilinear(texMain, newX, newMainSize);
 
-			string path1 = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString() + "/");
-			path1 = Path.Combine(path1, LoginSystem.Settings.photosLocal);
-			var path2 = Path.Combine(path1, LoginSystem.Settings.thumbNailDirectoryName);
+			string typeFolder = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString() + "/");
+			typeFolder = Path.Combine(typeFolder, LoginSystem.Settings.photosLocal);
+			var thumbFolder = Path.Combine(typeFolder, LoginSystem.Settings.thumbNailDirectoryName);
 
 			Debug.Log("In REduce Files:  "+item);
-			if (!System.IO.Directory.Exists (path1))
+			if (!System.IO.Directory.Exists (typeFolder))
 			{
-				Debug.Log("creating :"+path1);
-				System.IO.Directory.CreateDirectory(path1);
-				Debug.Log("creating :"+path1);
+				Debug.Log("creating :"+typeFolder);
+				System.IO.Directory.CreateDirectory(typeFolder);
+				Debug.Log("creating :"+typeFolder);
 			}
 			Debug.Log("In REduce Files:  "+item);
-			if (!System.IO.Directory.Exists (path2))
+			if (!System.IO.Directory.Exists (thumbFolder))
 			{
-				System.IO.Directory.CreateDirectory(path2);
-				Debug.Log("creating :"+path2);
+				System.IO.Directory.CreateDirectory(thumbFolder);
+				Debug.Log("creating :"+thumbFolder);
 			}
 
 
 			if (onlyThumb==false){
-				if (FileLocked.IsFileLocked (System.IO.Path.Combine (path1, shortFileName))) {
+				if (FileLocked.IsFileLocked (System.IO.Path.Combine (typeFolder, shortFileName))) {
 				} else
-					System.IO.File.WriteAllBytes (System.IO.Path.Combine (path1, shortFileName), texMain.EncodeToJPG ());
+					System.IO.File.WriteAllBytes (System.IO.Path.Combine (typeFolder, shortFileName), texMain.EncodeToJPG ());
 			}
 			// Thumbnail keeps the aspect ratio with height fixed to thumbSize.
 			smaller = (float)thumbSize/(float)texMain.height;
 			newX = (int)((float)texMain.width * smaller);
 			TextureScale.Bilinear(texMain, newX, thumbSize);
-			Debug.Log("here : " + System.IO.Path.Combine(path2, shortFileName));
-			if (FileLocked.IsFileLocked (System.IO.Path.Combine (path2, shortFileName)))
+			Debug.Log("here : " + System.IO.Path.Combine(thumbFolder, shortFileName));
+			if (FileLocked.IsFileLocked (System.IO.Path.Combine (thumbFolder, shortFileName)))
 			{}
 			else
-				System.IO.File.WriteAllBytes (System.IO.Path.Combine (path2, shortFileName), texMain.EncodeToJPG ());
+				System.IO.File.WriteAllBytes (System.IO.Path.Combine (thumbFolder, shortFileName), texMain.EncodeToJPG ());
 			Debug.Log("there");
 			Destroy(texMain);
 			Resources.UnloadUnusedAssets();
@@ -445,7 +445,7 @@ namespace Jallator.LoginSystem
 			// it's going to happen, 100% certain, so now is a good time
 			System.GC.Collect();
 
-			return System.IO.Path.Combine (path2, shortFileName);
+			return System.IO.Path.Combine (thumbFolder, shortFileName);
 		}
 
 
@@ -484,40 +484,40 @@ namespace Jallator.LoginSystem
 			if (texMain.mipmapCount > 10 &&  smaller < 1f)
 				TextureScale.Bilinear(texMain, newX, maxSize);
 
-			string path1 = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString() + "/");
-			path1 = Path.Combine(path1, LoginSystem.Settings.photosLocal);
-			var path2 = Path.Combine(path1, LoginSystem.Settings.thumbNailDirectoryName);
+			string typeFolder = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString() + "/");
+			typeFolder = Path.Combine(typeFolder, LoginSystem.Settings.photosLocal);
+			var thumbFolder = Path.Combine(typeFolder, LoginSystem.Settings.thumbNailDirectoryName);
 			//place main pic in applications/props/room#/photos/
 			Debug.Log("In REduce Files:  "+shortFileName);
-			if (!System.IO.Directory.Exists (path1))
+			if (!System.IO.Directory.Exists (typeFolder))
 			{
-				Debug.Log("creating :"+path1);
-				System.IO.Directory.CreateDirectory(path1);
-				Debug.Log("creating :"+path1);
+				Debug.Log("creating :"+typeFolder);
+				System.IO.Directory.CreateDirectory(typeFolder);
+				Debug.Log("creating :"+typeFolder);
 			}
 			Debug.Log("In REduce Files:  "+shortFileName);
 			//place thumbnailpics in applications/props/room#/photos/thumbnail/
-			if (!System.IO.Directory.Exists (path2))
+			if (!System.IO.Directory.Exists (thumbFolder))
 			{
-				System.IO.Directory.CreateDirectory(path2);
-				Debug.Log("creating :"+path2);
+				System.IO.Directory.CreateDirectory(thumbFolder);
+				Debug.Log("creating :"+thumbFolder);
 			}
 
-			if (FileLocked.IsFileLocked (System.IO.Path.Combine (path1, shortFileName))) {
+			if (FileLocked.IsFileLocked (System.IO.Path.Combine (typeFolder, shortFileName))) {
 			}
 			else {
-				System.IO.File.WriteAllBytes (System.IO.Path.Combine (path1, shortFileName), texMain.EncodeToJPG ());
+				System.IO.File.WriteAllBytes (System.IO.Path.Combine (typeFolder, shortFileName), texMain.EncodeToJPG ());
 			}
 
 
 			smaller = (float)thumbSize/(float)texMain.height;
 			newX = (int)((float)texMain.width * smaller);
 			TextureScale.Bilinear(texMain, newX, thumbSize);
-			Debug.Log("here : " + System.IO.Path.Combine(path2, shortFileName));
-			if (FileLocked.IsFileLocked (System.IO.Path.Combine (path2, shortFileName))) {
+			Debug.Log("here : " + System.IO.Path.Combine(thumbFolder, shortFileName));
+			if (FileLocked.IsFileLocked (System.IO.Path.Combine (thumbFolder, shortFileName))) {
 			}
 			else
-				System.IO.File.WriteAllBytes (System.IO.Path.Combine (path2, shortFileName), texMain.EncodeToJPG ());
+				System.IO.File.WriteAllBytes (System.IO.Path.Combine (thumbFolder, shortFileName), texMain.EncodeToJPG ());
 			Debug.Log("there");
 
 			// Only a texture made here is destroyed; the caller's image stays usable.
@@ -526,7 +526,7 @@ namespace Jallator.LoginSystem
 
 			// it's going to happen, 100% certain, so now is a good time
 			System.GC.Collect();
-			return System.IO.Path.Combine (path2, shortFileName);
+			return System.IO.Path.Combine (thumbFolder, shortFileName);
 		}
 
 		/// <summary>
@@ -550,41 +550,41 @@ namespace Jallator.LoginSystem
 
 			// No trailing "/" here, unlike the photo paths; Path.Combine adds the separator either
 			// way.
-			string path1 = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString());
-			path1 = Path.Combine(path1, LoginSystem.Settings.photos360MonoLocal);
-			var path2 = Path.Combine(path1, LoginSystem.Settings.thumbNailDirectoryName);
+			string typeFolder = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString());
+			typeFolder = Path.Combine(typeFolder, LoginSystem.Settings.photos360MonoLocal);
+			var thumbFolder = Path.Combine(typeFolder, LoginSystem.Settings.thumbNailDirectoryName);
 
 			Debug.Log("In REduce Files:  "+item);
-			if (!System.IO.Directory.Exists (path1))
+			if (!System.IO.Directory.Exists (typeFolder))
 			{
-				Debug.Log("creating :"+path1);
-				System.IO.Directory.CreateDirectory(path1);
-				Debug.Log("creating :"+path1);
+				Debug.Log("creating :"+typeFolder);
+				System.IO.Directory.CreateDirectory(typeFolder);
+				Debug.Log("creating :"+typeFolder);
 			}
 			Debug.Log("In REduce Files:  "+item);
-			if (!System.IO.Directory.Exists (path2))
+			if (!System.IO.Directory.Exists (thumbFolder))
 			{
-				System.IO.Directory.CreateDirectory(path2);
-				Debug.Log("creating :"+path2);
+				System.IO.Directory.CreateDirectory(thumbFolder);
+				Debug.Log("creating :"+thumbFolder);
 			}
-			if (FileLocked.IsFileLocked (System.IO.Path.Combine (path1, shortFileName))) {
+			if (FileLocked.IsFileLocked (System.IO.Path.Combine (typeFolder, shortFileName))) {
 			}
 			else
-				System.IO.File.WriteAllBytes (System.IO.Path.Combine (path1, shortFileName), texMain.EncodeToJPG ());
+				System.IO.File.WriteAllBytes (System.IO.Path.Combine (typeFolder, shortFileName), texMain.EncodeToJPG ());
 
 			smaller = (float)thumbSize/(float)texMain.height;
 			newX = (int)((float)texMain.width * smaller);
 			TextureScale.Bilinear(texMain, newX, thumbSize);
-			if (FileLocked.IsFileLocked (System.IO.Path.Combine (path2, shortFileName)))
+			if (FileLocked.IsFileLocked (System.IO.Path.Combine (thumbFolder, shortFileName)))
 			{}
 			else
-				System.IO.File.WriteAllBytes (System.IO.Path.Combine (path2, shortFileName), texMain.EncodeToJPG ());
+				System.IO.File.WriteAllBytes (System.IO.Path.Combine (thumbFolder, shortFileName), texMain.EncodeToJPG ());
 			Destroy(texMain);
 			Resources.UnloadUnusedAssets();
 
 			// it's going to happen, 100% certain, so now is a good time
 			System.GC.Collect();
-			return System.IO.Path.Combine (path2, shortFileName);
+			return System.IO.Path.Combine (thumbFolder, shortFileName);
 		}
 
 		/// <summary>
@@ -604,38 +604,38 @@ namespace Jallator.LoginSystem
 			// Every PDF gets the same bundled image as its thumbnail.
 			Texture2D texMain = Resources.Load("Banana") as Texture2D;
 
-			string path1 = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString());
-			path1 = Path.Combine(path1, LoginSystem.Settings.pdfsLocal);
-			var path2 = Path.Combine(path1, LoginSystem.Settings.thumbNailDirectoryName);
+			string typeFolder = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString());
+			typeFolder = Path.Combine(typeFolder, LoginSystem.Settings.pdfsLocal);
+			var thumbFolder = Path.Combine(typeFolder, LoginSystem.Settings.thumbNailDirectoryName);
 			Debug.Log("In REduce Files:  "+item);
-			if (!System.IO.Directory.Exists (path1))
+			if (!System.IO.Directory.Exists (typeFolder))
 			{
-				Debug.Log("creating :"+path1);
-				System.IO.Directory.CreateDirectory(path1);
-				Debug.Log("creating :"+path1);
+				Debug.Log("creating :"+typeFolder);
+				System.IO.Directory.CreateDirectory(typeFolder);
+				Debug.Log("creating :"+typeFolder);
 			}
 
 			Debug.Log("In REduce Files:  "+item);
-			if (!System.IO.Directory.Exists (path2))
+			if (!System.IO.Directory.Exists (thumbFolder))
 			{
-				System.IO.Directory.CreateDirectory(path2);
-				Debug.Log("creating :"+path2);
+				System.IO.Directory.CreateDirectory(thumbFolder);
+				Debug.Log("creating :"+thumbFolder);
 			}
 
-			if(!System.IO.File.Exists(System.IO.Path.Combine(path1, shortFileName)))
-				System.IO.File.Copy (item, System.IO.Path.Combine (path1, shortFileName));
+			if(!System.IO.File.Exists(System.IO.Path.Combine(typeFolder, shortFileName)))
+				System.IO.File.Copy (item, System.IO.Path.Combine (typeFolder, shortFileName));
 
 			// Thumbnail name swaps the extension for ".jpg"; a name with no '.' makes LastIndexOf
 			// return -1 and Substring throw.
-			if (FileLocked.IsFileLocked (System.IO.Path.Combine (path2, shortFileName.Substring(0,shortFileName.LastIndexOf(".")) + ".jpg"))) {
+			if (FileLocked.IsFileLocked (System.IO.Path.Combine (thumbFolder, shortFileName.Substring(0,shortFileName.LastIndexOf(".")) + ".jpg"))) {
 			}
 			else
-				System.IO.File.WriteAllBytes (System.IO.Path.Combine (path2, shortFileName.Substring(0,shortFileName.LastIndexOf(".")) + ".jpg"), texMain.EncodeToJPG ());
+				System.IO.File.WriteAllBytes (System.IO.Path.Combine (thumbFolder, shortFileName.Substring(0,shortFileName.LastIndexOf(".")) + ".jpg"), texMain.EncodeToJPG ());
 			Resources.UnloadUnusedAssets();
 
 			// it's going to happen, 100% certain, so now is a good time
 			System.GC.Collect();
-			return System.IO.Path.Combine (path2, shortFileName.Substring(0,shortFileName.LastIndexOf(".")) + ".jpg");
+			return System.IO.Path.Combine (thumbFolder, shortFileName.Substring(0,shortFileName.LastIndexOf(".")) + ".jpg");
 		}
 
 		/// <summary>
@@ -720,29 +720,29 @@ namespace Jallator.LoginSystem
 
 			string shortFileName = GetFileName(item);
 
-			string path1 = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString());
+			string typeFolder = Path.Combine(LoginSystem.Settings.propsLocal, PlayerPrefs.GetInt(LoginSystem.Settings.roomID).ToString());
 
-			path1 = Path.Combine(path1, LoginSystem.Settings.objLocal);
-			var path2 = Path.Combine(path1, LoginSystem.Settings.thumbNailDirectoryName);
+			typeFolder = Path.Combine(typeFolder, LoginSystem.Settings.objLocal);
+			var thumbFolder = Path.Combine(typeFolder, LoginSystem.Settings.thumbNailDirectoryName);
 			// Drops the last four characters, a dot and a three-letter extension: "chair.obj"
 			// gives a folder named "chair".
-			var path1Add = shortFileName.Substring(0,shortFileName.Length - 4);
-			var path3 = Path.Combine(path1, path1Add);
-			if (!System.IO.Directory.Exists (path1))
+			var objFolderName = shortFileName.Substring(0,shortFileName.Length - 4);
+			var objFolder = Path.Combine(typeFolder, objFolderName);
+			if (!System.IO.Directory.Exists (typeFolder))
 			{
-				Debug.Log("creating :"+path1);
-				System.IO.Directory.CreateDirectory(path1);
-				Debug.Log("creating :"+path1);
+				Debug.Log("creating :"+typeFolder);
+				System.IO.Directory.CreateDirectory(typeFolder);
+				Debug.Log("creating :"+typeFolder);
 			}
-			if (!System.IO.Directory.Exists (path3))
+			if (!System.IO.Directory.Exists (objFolder))
 			{
-				Debug.Log("creating :"+path3);
-				System.IO.Directory.CreateDirectory(path3);
+				Debug.Log("creating :"+objFolder);
+				System.IO.Directory.CreateDirectory(objFolder);
 			}
-			if (!System.IO.Directory.Exists (path2))
+			if (!System.IO.Directory.Exists (thumbFolder))
 			{
-				System.IO.Directory.CreateDirectory(path2);
-				Debug.Log("creating :"+path2);
+				System.IO.Directory.CreateDirectory(thumbFolder);
+				Debug.Log("creating :"+thumbFolder);
 			}
 
 			string[] directs = System.IO.Directory.GetDirectories(item.Substring(0,item.Length - shortFileName.Length - 1));
@@ -751,10 +751,10 @@ namespace Jallator.LoginSystem
 			foreach (string directory in directs)
 			{
 			Debug.Log("SHALAM"+directory);
-			if (!System.IO.Directory.Exists(System.IO.Path.Combine (path3, GetFileName(directory))))
+			if (!System.IO.Directory.Exists(System.IO.Path.Combine (objFolder, GetFileName(directory))))
 			{
-				System.IO.Directory.CreateDirectory(System.IO.Path.Combine (path3, GetFileName(directory)));
-				Debug.Log("creating MAKE IT! :"+System.IO.Path.Combine (path3, GetFileName(directory)));
+				System.IO.Directory.CreateDirectory(System.IO.Path.Combine (objFolder, GetFileName(directory)));
+				Debug.Log("creating MAKE IT! :"+System.IO.Path.Combine (objFolder, GetFileName(directory)));
 			}
 				}
 
@@ -762,7 +762,7 @@ namespace Jallator.LoginSystem
 
 			// The copy runs once per model; if the model file already exists in the target,
 			// nothing is copied again.
-			if(!System.IO.File.Exists(System.IO.Path.Combine(path3, shortFileName)))
+			if(!System.IO.File.Exists(System.IO.Path.Combine(objFolder, shortFileName)))
 			{
 				if (item.Contains("/"))
 				{
@@ -775,15 +775,15 @@ namespace Jallator.LoginSystem
 						{
 							Debug.Log("Boobie!!!!!!!!!!!! : " + System.IO.Path.GetFileName(file));
 
-							Debug.Log("Copy!!!!!! :" + System.IO.Path.Combine(path3, System.IO.Path.GetFileName(file)));
+							Debug.Log("Copy!!!!!! :" + System.IO.Path.Combine(objFolder, System.IO.Path.GetFileName(file)));
 
-							string copyPath = System.IO.Path.Combine (path3, file.Substring(item.LastIndexOf("/") + 1));
+							string copyPath = System.IO.Path.Combine (objFolder, file.Substring(item.LastIndexOf("/") + 1));
 							System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copyPath));
 							System.IO.File.Copy(file, copyPath);
 
 							// A second flat copy in the model root lets files referenced without a
 							// subfolder still be found.
-							string flatCopyPath = System.IO.Path.Combine (path3, System.IO.Path.GetFileName(file));
+							string flatCopyPath = System.IO.Path.Combine (objFolder, System.IO.Path.GetFileName(file));
 							if(copyPath != flatCopyPath && !System.IO.File.Exists(flatCopyPath))
 							System.IO.File.Copy(file, flatCopyPath);
 						}
@@ -797,12 +797,12 @@ namespace Jallator.LoginSystem
 						if (file != "." && file != "..")
 						{
 							Debug.Log("Boobie!!!!!!!!!!!! : " + System.IO.Path.GetFileName(file));
-							Debug.Log("Copy!!!!!! :" + System.IO.Path.Combine(path3, System.IO.Path.GetFileName(file)));
-							string copyPath = System.IO.Path.Combine (path3, file.Substring(item.LastIndexOf(@"\") + 1));
+							Debug.Log("Copy!!!!!! :" + System.IO.Path.Combine(objFolder, System.IO.Path.GetFileName(file)));
+							string copyPath = System.IO.Path.Combine (objFolder, file.Substring(item.LastIndexOf(@"\") + 1));
 							System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copyPath));
 							System.IO.File.Copy(file, copyPath);
 
-							string flatCopyPath = System.IO.Path.Combine (path3, System.IO.Path.GetFileName(file));
+							string flatCopyPath = System.IO.Path.Combine (objFolder, System.IO.Path.GetFileName(file));
 							if(copyPath != flatCopyPath && !System.IO.File.Exists(flatCopyPath))
 							System.IO.File.Copy(file, flatCopyPath);
 						}
@@ -815,15 +815,15 @@ namespace Jallator.LoginSystem
 				}
 			}
 			// The lock check uses the model name, but the file written is the ".jpg" thumbnail.
-			if (FileLocked.IsFileLocked (System.IO.Path.Combine (path2, shortFileName))) {
+			if (FileLocked.IsFileLocked (System.IO.Path.Combine (thumbFolder, shortFileName))) {
 			}
 			else
-				System.IO.File.WriteAllBytes (System.IO.Path.Combine (path2, shortFileName.Substring(0,shortFileName.LastIndexOf(".")) + ".jpg"), texMain.EncodeToJPG ());
+				System.IO.File.WriteAllBytes (System.IO.Path.Combine (thumbFolder, shortFileName.Substring(0,shortFileName.LastIndexOf(".")) + ".jpg"), texMain.EncodeToJPG ());
 			Resources.UnloadUnusedAssets();
 
 			// it's going to happen, 100% certain, so now is a good time
 			System.GC.Collect();
-			return System.IO.Path.Combine (path2, shortFileName.Substring(0,shortFileName.LastIndexOf(".")) + ".jpg");
+			return System.IO.Path.Combine (thumbFolder, shortFileName.Substring(0,shortFileName.LastIndexOf(".")) + ".jpg");
 		}
 
 		/// <summary>
