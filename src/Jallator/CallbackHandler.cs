@@ -9,9 +9,6 @@ namespace Jallator
 	/// </summary>
 	public class CallbackEventData
 	{
-		public CallbackEventData()
-		{
-		}
 	}
 	/// <summary>
 	///   A definition for everyone who can emit and listen to callbacks.
@@ -30,10 +27,6 @@ namespace Jallator
 			public string eventID;
 
 			public CallbackHandler.CallbackEvent callback;
-
-			public Entry()
-			{
-			}
 		}
 		/// <summary>
 		///   A dynamic callback with the event data as arguments.
@@ -41,9 +34,6 @@ namespace Jallator
 		[Serializable]
 		public class CallbackEvent : UnityEvent<CallbackEventData>
 		{
-			public CallbackEvent()
-			{
-			}
 		}
 
 		/// <summary>
@@ -72,18 +62,18 @@ namespace Jallator
 			{
 				// Count is read once, so entries added by a callback during this pass are not
 				// invoked until the next Execute.
-				int num = 0;
+				int index = 0;
 				int count = this.delegates.Count;
-				while (num < count)
+				while (index < count)
 				{
-					CallbackHandler.Entry entry = this.delegates[num];
+					CallbackHandler.Entry entry = this.delegates[index];
 					// A null callback is skipped rather than thrown on, which covers entries built
 					// by hand in serialized data.
 					if (entry.eventID == eventID && entry.callback != null)
 					{
 						entry.callback.Invoke(eventData);
 					}
-					num++;
+					index++;
 				}
 			}
 		}
@@ -105,10 +95,10 @@ namespace Jallator
 			// UnityEvent.
 			for (int i = 0; i < this.delegates.Count; i++)
 			{
-				CallbackHandler.Entry entry2 = this.delegates[i];
-				if (entry2.eventID == eventID)
+				CallbackHandler.Entry candidate = this.delegates[i];
+				if (candidate.eventID == eventID)
 				{
-					entry = entry2;
+					entry = candidate;
 					break;
 				}
 			}

@@ -65,8 +65,8 @@ namespace Jallator
 		/// <param name="msg">Message</param>
 		public void LogInfo(object msg)
 		{
-			// Info messages pass only at level Info (2).
-			if (this.level >= 2)
+			// Info messages pass only at level Info.
+			if (this.level >= (int)DebugFilter.FilterLevel.Info)
 			{
 				UnityEngine.Debug.Log(this.prefix + " " + msg);
 			}
@@ -78,8 +78,8 @@ namespace Jallator
 		/// <param name="msg">Message</param>
 		public void LogWarning(object msg)
 		{
-			// Warn (1) and Info (2) both pass; Error (0) suppresses warnings.
-			if (this.level >= 1)
+			// Warn and Info both pass; Error suppresses warnings.
+			if (this.level >= (int)DebugFilter.FilterLevel.Warn)
 			{
 				UnityEngine.Debug.LogWarning(this.prefix + " " + msg);
 			}
@@ -91,8 +91,8 @@ namespace Jallator
 		/// <param name="msg"></param>
 		public void LogError(object msg)
 		{
-			// The level is never below 0, so errors are always logged whatever the filter.
-			if (this.level >= 0)
+			// The level is never below Error, so errors are always logged whatever the filter.
+			if (this.level >= (int)DebugFilter.FilterLevel.Error)
 			{
 				UnityEngine.Debug.LogError(this.prefix + " " + msg);
 			}

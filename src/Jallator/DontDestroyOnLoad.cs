@@ -4,10 +4,6 @@ namespace Jallator
 {
 	public class DontDestroyOnLoad : MonoBehaviour
 	{
-		public DontDestroyOnLoad()
-		{
-		}
-
 		private void Awake()
 		{
 			// Keeps this object alive across scene loads; a second copy in a later scene would

@@ -119,10 +119,10 @@ namespace Jallator.LoginSystem {
 
             WWW w = new WWW (LoginSystem.Settings.serverAddress + "/" + LoginSystem.Settings.getRooms, newForm);
             // Load the request stopping this co-routine until the download is complete (!important so you can run this after)
-            int myRequestProtector0 = 0;
+            int framesWaited = 0;
             while (!w.isDone) {
-                myRequestProtector0++;
-                if (myRequestProtector0 > 100000) { Debug.Log("Break in Getrooms"); break; }
+                framesWaited++;
+                if (framesWaited > 100000) { Debug.Log("Break in Getrooms"); break; }
                 yield return new WaitForEndOfFrame ();
             }
             

@@ -136,8 +136,8 @@ namespace Jallator.LoginSystem
 			else if (w.text.Contains("true1::"))
 			{
 				PlayerPrefs.SetString (LoginSystem.Settings.accountKey, username);
-				string _password_s = w.text.Substring( w.text.LastIndexOf("::") + 2).Trim();
-				PlayerPrefs.SetInt(LoginSystem.Settings.accountID, int.Parse(_password_s));
+				string accountIdText = w.text.Substring( w.text.LastIndexOf("::") + 2).Trim();
+				PlayerPrefs.SetInt(LoginSystem.Settings.accountID, int.Parse(accountIdText));
 				LoginSystem.logger.LogInfo ("[LoginAccount] Login was successfull!");
 				passwordWindow.Show();
 				Close();
