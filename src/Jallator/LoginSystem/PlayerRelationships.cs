@@ -11,9 +11,5 @@ namespace Jallator.LoginSystem
 		public int BlockOnGreet;
 		public int BlockFromHostedRooms;
 		public int BlockFromOwnedRooms;
-
-		public PlayerRelationships()
-		{
-		}
 	}
 }

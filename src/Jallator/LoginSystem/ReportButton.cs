@@ -7,17 +7,13 @@ namespace Jallator.LoginSystem
         public BlockPanelData theData;
         public UIReport reportWindow;
 
-        public ReportButton()
-        {
-        }
-
         public void SetRelationship()
         {
             // Both theData and reportWindow must be assigned first, or this throws a
             // NullReferenceException.
             this.reportWindow.theRelationship = this.theData.theRelationship;
             this.reportWindow.theData = this.theData;
-            Debug.Log((object) "Hello");
+            Debug.Log("Hello");
         }
     }
 }
