@@ -283,7 +283,7 @@ namespace Jallator.LoginSystem
 			var thumbSize = 512;
 			int newX;
 			string shortFileName = GetFileName(item);
-			JpegInfo em;
+			JpegInfo jpegInfo;
 
 			Texture2D texMain = new Texture2D(2, 2, TextureFormat.PVRTC_RGB4, true);
 			Texture2D texOrn = new Texture2D(2, 2, TextureFormat.PVRTC_RGB4, true);
@@ -292,13 +292,13 @@ namespace Jallator.LoginSystem
 
 			// EXIF data is read from the original bytes, since the loaded texture keeps no
 			// orientation.
-			em = ExifReader.ReadJpeg(read_file, item);
+			jpegInfo = ExifReader.ReadJpeg(read_file, item);
 
 			texOrn.LoadImage(read_file);
 			texOrn.Apply();
 			// Only the TopRight orientation is corrected, with a single 90° turn; other
 			// orientations are saved as decoded.
-			if (em.Orientation.ToString().Contains("TopRight"))
+			if (jpegInfo.Orientation.ToString().Contains("TopRight"))
 				{
 
 
@@ -457,17 +457,17 @@ namespace Jallator.LoginSystem
 			var maxSize = 2048;
 			var thumbSize = 512;
 			int newX;
-			ExifLib.JpegInfo em;
+			ExifLib.JpegInfo jpegInfo;
 
 			Texture2D texMain = new Texture2D(2, 2, TextureFormat.PVRTC_RGB4, true);
 
 			byte[] read_file = image.EncodeToJPG();
 
-			em = ExifReader.ReadJpeg(read_file, subDirectory + "/" + shortFileName);
+			jpegInfo = ExifReader.ReadJpeg(read_file, subDirectory + "/" + shortFileName);
 
 			image.LoadImage(read_file);
 			image.Apply();
-			if (em.Orientation.ToString().Contains("TopRight"))
+			if (jpegInfo.Orientation.ToString().Contains("TopRight"))
 			{
 
 

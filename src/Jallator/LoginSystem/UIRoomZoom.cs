@@ -783,17 +783,17 @@ namespace Jallator.LoginSystem
         {
             if (screenShot1.IsActive())
             {
-                int textSize2 = 0;
+                int textSize = 0;
                 if (roomDescription.gameObject.GetActive())
                 {
-                    textSize2 = textSize2 + 100;
+                    textSize = textSize + 100;
                 }
                 if (PrivateLabel.GetActive() && PublicLabel.GetActive())
                 {
-                    textSize2 = textSize2 + 100;
+                    textSize = textSize + 100;
                 }
                 ParentPanel.sizeDelta = new Vector2(0, ParentPanel.transform.childCount * 75 + 700);
-                mainSubPanel.sizeDelta = new Vector2(0, ParentPanel.transform.childCount * 475 + 1000 + textSize2);
+                mainSubPanel.sizeDelta = new Vector2(0, ParentPanel.transform.childCount * 475 + 1000 + textSize);
             }
             else
             {
