@@ -69,7 +69,7 @@ namespace Jallator.LoginSystem
 		/// </summary>
 		public void AddButton(ContactClass contactToAdd) // add contact
 		{
-			GameObject goButton = (GameObject)Instantiate(prefabButton);
+			GameObject goButton = Instantiate(prefabButton);
 			// The prefab must keep its name, permission and email Texts as children 0, 1 and 2 of
 			// its first child.
 			Text tempText = goButton.transform.GetChild(0).transform.GetChild(0).GetComponent<Text>();
@@ -99,7 +99,7 @@ namespace Jallator.LoginSystem
 
 		public void AddButtonInvite(ContactClass contactToAdd) // add contact
 		{
-			GameObject goButton = (GameObject)Instantiate(prefabButton);
+			GameObject goButton = Instantiate(prefabButton);
 			Text tempText = goButton.transform.GetChild(0).transform.GetChild(0).GetComponent<Text>();
 			Text permissionText = goButton.transform.GetChild(0).transform.GetChild(1).GetComponent<Text>();
 			Text emailText = goButton.transform.GetChild(0).transform.GetChild(2).GetComponent<Text>();

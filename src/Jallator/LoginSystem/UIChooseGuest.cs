@@ -128,7 +128,7 @@ namespace Jallator.LoginSystem
         }
 
         public void AddButton (ContactClass contactToAdd) {
-            GameObject goButton = (GameObject)Instantiate (prefabButton);
+            GameObject goButton = Instantiate (prefabButton);
             // The prefab must have children named ContactName, Permission and Email somewhere in
             // its hierarchy, or the lookup yields nothing and the text assignment below throws.
             Text nameLabel = goButton.transform.FindDeepChild ("ContactName").gameObject.GetComponent<Text> ();
@@ -154,7 +154,7 @@ namespace Jallator.LoginSystem
         }
         
         public void AddGroupButton (GroupClass groupToAdd) {
-            GameObject goButton = (GameObject)Instantiate(prefabGroupButton);
+            GameObject goButton = Instantiate(prefabGroupButton);
             Text nameLabel = goButton.transform.FindDeepChild ("GroupName").gameObject.GetComponent<Text> ();
             // The group prefab must carry a ButtonGroup component; the group is stored on it for
             // other scripts to read.
@@ -186,7 +186,7 @@ namespace Jallator.LoginSystem
         /// and 2 must be name, permission and email in that order.
         /// </summary>
         public void AddButtonInvite (ContactClass contactToAdd) {
-            GameObject goButton = (GameObject)Instantiate (prefabButton);
+            GameObject goButton = Instantiate (prefabButton);
             Text nameLabel = goButton.transform.GetChild (0).transform.GetChild (0).GetComponent<Text> ();
 			Text permissionLabel = goButton.transform.GetChild (0).transform.GetChild (1).GetComponent<Text> ();
             Text emailLabel = goButton.transform.GetChild (0).transform.GetChild (2).GetComponent<Text> ();

@@ -64,7 +64,7 @@ namespace Jallator.LoginSystem
         /// </summary>
         public void AddButton(ContactClass contactToAdd)
         {
-            GameObject goButton = (GameObject)Instantiate(prefabButton);
+            GameObject goButton = Instantiate(prefabButton);
             Text buttonText = goButton.transform.GetChild(0).transform.GetChild(0).GetComponent<Text>();
             Text roleText = goButton.transform.GetChild(0).transform.GetChild(1).GetComponent<Text>();
             Text emailButtonText = goButton.transform.GetChild(0).transform.GetChild(2).GetComponent<Text>();
@@ -91,7 +91,7 @@ namespace Jallator.LoginSystem
 
         public void AddButtonInvite(ContactClass contactToAdd)
         {
-            GameObject goButton = (GameObject)Instantiate(prefabButton);
+            GameObject goButton = Instantiate(prefabButton);
             Text buttonText = goButton.transform.GetChild(0).transform.GetChild(0).GetComponent<Text>();
             Text roleText = goButton.transform.GetChild(0).transform.GetChild(1).GetComponent<Text>();
             Text emailButtonText = goButton.transform.GetChild(0).transform.GetChild(2).GetComponent<Text>();
