@@ -815,7 +815,7 @@ namespace Jallator.LoginSystem
         public void AddButton(string fileName, string fileTypeSelected, int pageNumber, FileClass inFile)
         {
 
-            GameObject goButton = (GameObject)Instantiate(prefabButton);
+            GameObject goButton = Instantiate(prefabButton);
             goButton.tag = "Temporary File Button";
 
             Text FT = goButton.transform.GetChild(0).GetChild(0).GetComponent<Text>();
