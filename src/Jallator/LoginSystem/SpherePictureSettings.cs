@@ -270,7 +270,7 @@ namespace Jallator.LoginSystem
                 stream.SendNext(this.holderID);
             } else {
 
-				// The old values are kept so that pickup and drop react only to a change, not to
+				// The old pickup flag is kept so that pickup and drop react only to a change, not to
 				// every update.
                 bool wasPickedUp = pickedUp;
 
