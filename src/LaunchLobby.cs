@@ -65,8 +65,8 @@ public class LaunchLobby : MonoBehaviour {
 				Debug.Log("Not connected. Check console output. Detailed connection state: " + PhotonNetwork.connectionStateDetailed + " Server: " + PhotonNetwork.ServerAddress);
 			}
 
-			// Set only by OnFailedToConnectToPhoton, which arrives later. A call made right after
-			// ConnectUsingSettings does not see the failure yet.
+			// Set by OnFailedToConnectToPhoton, which arrives later, and cleared by
+			// OnConnectedToPhoton. A call made right after ConnectUsingSettings does not see the failure yet.
 			if (connectFailed) {
 				Debug.Log("Connection failed. Check setup and use Setup Wizard to fix configuration.");
 				Debug.Log(String.Format("Server: {0}", new object[] {PhotonNetwork.ServerAddress}));
@@ -241,6 +241,10 @@ public class LaunchLobby : MonoBehaviour {
 
 	public void OnDisconnectedFromPhoton() {
 		Debug.Log("Disconnected from Photon.");
+	}
+
+	public void OnConnectedToPhoton() {
+		connectFailed = false;
 	}
 
 	public void OnFailedToConnectToPhoton(object parameters) {

@@ -119,7 +119,7 @@ public static class PhotonNetwork
 		pending.Add(() =>
 		{
 			if (state != ClientState.ConnectingToNameServer) return;
-			if (!CloudUnreachable) { state = ClientState.ConnectedToMaster; return; }
+			if (!CloudUnreachable) { state = ClientState.ConnectedToMaster; Broadcast("OnConnectedToPhoton"); return; }
 			state = ClientState.PeerCreated;
 			Broadcast("OnFailedToConnectToPhoton", "ExceptionOnConnect");
 		});

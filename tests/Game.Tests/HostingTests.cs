@@ -87,6 +87,15 @@ namespace Game.Tests
 			// The try that fails at once records no visit.
 			Settle();
 			Assert.Equal(visits, Db.Activities.Count);
+			// Back online, the press that starts the connection may still come back to the card.
+			// Once one has come up and dropped again, one press hosts the card's own room.
+			PhotonNetwork.CloudUnreachable = false;
+			Click(s.Card, "startHostingPrivateButton");
+			Until(() => PhotonNetwork.connectedAndReady);
+			PhotonNetwork.Disconnect();
+			Click(s.Card, "startHostingPrivateButton");
+			Until(() => PhotonNetwork.connectionStateDetailed == ClientState.Joined);
+			Assert.Contains("0." + Key, PhotonNetwork.OpenRooms);
 		}
 
 		[Fact]

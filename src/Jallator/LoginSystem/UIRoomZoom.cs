@@ -291,13 +291,13 @@ namespace Jallator.LoginSystem
         public void LoginStartHostingPublic()
         {
             
-            PlayerPrefs.SetString(LoginSystem.Settings.roomIDToJoin,"1."+PlayerPrefs.GetString(LoginSystem.Settings.roomIDToJoin));
+            PlayerPrefs.SetString(LoginSystem.Settings.roomIDToJoin,"1." + PlayerPrefs.GetInt(LoginSystem.Settings.hostID) + "." + PlayerPrefs.GetInt(LoginSystem.Settings.roomID) + "." + PlayerPrefs.GetString(LoginSystem.Settings.roomName));
             LoginSystem.LoginSystemToStartHosting();
         }
 
         public void LoginStartHostingPrivate()
         {
-            PlayerPrefs.SetString(LoginSystem.Settings.roomIDToJoin, "0." + PlayerPrefs.GetString(LoginSystem.Settings.roomIDToJoin));
+            PlayerPrefs.SetString(LoginSystem.Settings.roomIDToJoin, "0." + PlayerPrefs.GetInt(LoginSystem.Settings.hostID) + "." + PlayerPrefs.GetInt(LoginSystem.Settings.roomID) + "." + PlayerPrefs.GetString(LoginSystem.Settings.roomName));
             LoginSystem.LoginSystemToStartHosting();
         }
 
